@@ -1,0 +1,33 @@
+using System;
+using System.Net;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.IO;
+using System.Windows.Threading;
+using System.Windows.Media.Animation;
+
+namespace Melnolio.Credit.Common
+{
+    class ImageUtil
+    {
+        WebClient webClient;
+
+        public void DownloadImage(string url)
+        {
+            // The field is replaced on each call, so it holds only the latest client.
+            webClient = new WebClient();
+            webClient.OpenReadCompleted += new OpenReadCompletedEventHandler(webClient_OpenReadCompleted);
+            webClient.OpenReadAsync(new Uri(url));
+        }
+
+        void webClient_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
+        {
+            WebClient client = sender as WebClient;
+            // Reading Result rethrows the request's error when the download failed; the stream is
+            // not used.
+            Stream stream = e.Result;
+        }
+
+    }
+}

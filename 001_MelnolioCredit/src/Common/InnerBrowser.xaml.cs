@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Navigation;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
+
+using Melnolio.Credit.Task;
+namespace Melnolio.Credit.Common
+{
+    public partial class InnerBrowser : PhoneApplicationPage
+    {
+
+        public static readonly String KIND_HTML_CONTENT = "htmlContent";
+        public static readonly String KIND_WEB_URL = "webUrl";
+
+        public static readonly Dictionary<String, String> Dict = new Dictionary<string, string>();
+
+        private static String JS_CODE =
+           @"
+			function mcpa_handler(mcpa)
+			{
+				window.external.notify(mcpa);
+        		return false;
+			}
+
+            //遍历所有符合<a>
+	        function init_a()
+			{
+					$('a').each(
+						function(index, element){
+								if( $(element).prop('href')!=null && $(element).prop('href').indexOf('mcpa')==0 ){
+								
+							        var mcpa = $(element).attr('href');
+								    $(element).bind('click',   function(){mcpa_handler(mcpa);});
+								    $(element).attr('href', '#');
+								
+								}
+						}
+					
+					
+					);
+			}
+
+            $(function(){ init_a();});
+
+
+			";
+
+        System.Windows.Threading.DispatcherTimer _timer = new System.Windows.Threading.DispatcherTimer();
+
+        public InnerBrowser()
+        {
+            InitializeComponent();
+
+        }
+
+
+
+
+        private void WebBrowser_LoadCompleted(object sender, NavigationEventArgs e)
+        {
+            try
+            {
+               WebBrowser.InvokeScript("eval", new string[] { JS_CODE });
+            }
+            catch (Exception ex)
+            {
+                Debug.WriteLine(ex);
+            }
+
+        }
+
+        protected override void OnNavigatedTo(NavigationEventArgs e)
+        {
+            base.OnNavigatedTo(e);
+
+            String dt = "";
+            String kd = "";
+
+            if (NavigationContext.QueryString.TryGetValue("dateTime", out dt) && NavigationContext.QueryString.TryGetValue("kind", out kd))
+            {
+                switch (kd)
+                {
+                    case "htmlContent":
+                        {
+                            String htmlContent = Dict[dt];
+                            WebBrowser.NavigateToString(htmlContent);
+                        }
+                        break;
+                    case "webUrl":
+                        {
+                            String url = Dict[dt];
+
+                            Uri uri = new Uri(url, UriKind.RelativeOrAbsolute);
+                            WebBrowser.Navigate(uri);
+                        }
+                        break;
+
+                }
+
+
+            }
+
+        }
+
+        private void WebBrowser_ScriptNotify(object sender, Microsoft.Phone.Controls.NotifyEventArgs e)
+        {
+            Debug.WriteLine(e.Value);
+            GotoMcpaTask(e.Value);
+        }
+
+        private void GotoMcpaTask(String mcpaUrl)
+        {
+            //处理MCPA . 
+            String[] parts = mcpaUrl.Split(new string[] { "://" }, StringSplitOptions.None);
+            if (parts.Length == 2)
+            {
+                String scheme = parts[0];
+                String downAppIdEncode = parts[1];
+
+                if (scheme.Equals("mcpa"))
+                {
+
+                    ShowMcpaTask task = new ShowMcpaTask();
+                    task.DownAppIdEncode = downAppIdEncode;
+
+                    task.Execute();
+                }
+            }
+        }
+
+
+    }
+}
