@@ -3,7 +3,7 @@ using System.Net;
 
 namespace Melnolio.Credit.Web
 {
-    public class MelnolioProtocolRequest : HttpWebRequest
+    public class MelnolioProtocolRequest : WebRequest
     {
         private Uri _requestUri;
 

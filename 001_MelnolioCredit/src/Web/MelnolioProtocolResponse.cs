@@ -3,7 +3,7 @@ using System.Net;
 
 namespace Melnolio.Credit.Web
 {
-    public class MelnolioProtocolResponse : HttpWebResponse
+    public class MelnolioProtocolResponse : WebResponse
     {
         Uri _responseUri = null;
 

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Collections.Generic;
 using System.Json;
+using System.Net;
 
 using Melnolio.Credit.Common;
 
