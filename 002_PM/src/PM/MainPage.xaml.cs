@@ -1159,12 +1159,12 @@ namespace PM
         #endregion
         #region 广告服务
         /// <summary>
-        /// Adds a 480×80 banner into GMiDi. It runs on every Loaded event, so a second load adds
+        /// Adds a 460×72 banner into GMiDi. It runs on every Loaded event, so a second load adds
         /// another banner.
         /// </summary>
         private void InitAdBanner()
         {
-            AdBanner ad = new AdBanner(SizeModel.SIZE_480_80);
+            AdBanner ad = new AdBanner(SizeModel.Size_460_X_72);
             ad.VerticalAlignment = VerticalAlignment.Top;
             ad.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
             GMiDi.Children.Add(ad);

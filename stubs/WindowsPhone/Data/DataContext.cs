@@ -97,8 +97,13 @@ namespace System.Data.Linq
         private void Write(Dictionary<string, TableData> db)
         {
             using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
-            using (Stream stream = store.OpenFile(file, FileMode.Create, FileAccess.Write))
-                JsonSerializer.Serialize(stream, db);
+            {
+                // Written aside and then moved in, so a process ended mid-write leaves no half file.
+                using (Stream stream = store.OpenFile(file + ".tmp", FileMode.Create, FileAccess.Write))
+                    JsonSerializer.Serialize(stream, db);
+                if (store.FileExists(file)) store.DeleteFile(file);
+                store.MoveFile(file + ".tmp", file);
+            }
         }
     }
 
