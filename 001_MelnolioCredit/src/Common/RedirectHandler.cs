@@ -128,6 +128,7 @@ namespace Melnolio.Credit.Common
                     else
                     {
                         Uri locationUri = new Uri(location, UriKind.RelativeOrAbsolute);
+                        if (locationUri.AbsolutePath == "/") location = location.TrimEnd('/'); // .NET reads "mtel://123" as "mtel://123/"
 
                         String scheme = locationUri.Scheme;
                         //首先判断当前是否为Http，如果为http，则走正常流程

@@ -29,21 +29,29 @@ namespace Melnolio.Credit.Web
         }
 
         /// <summary>
-        /// The server reply is not read; only the absence of a transport error is checked, and no
-        /// success or failure event is raised.
+        /// The reply's optCode 0 raises Succeed; any other code or a transport error raises Failed.
         /// </summary>
         void webClient_UploadStringCompleted(object sender, UploadStringCompletedEventArgs e)
         {
+            MelnolioWebResponseEventArgs eventArgs = new MelnolioWebResponseEventArgs();
             if (e.Error == null)
             {
                 try
                 {
+                    JsonObject jsonObject = JsonValue.Parse(e.Result) as JsonObject;
+                    eventArgs.CodeDesc = OptCode.Parse(jsonObject["optCode"] as JsonObject);
+                    if (eventArgs.CodeDesc.Code == 0)
+                    {
+                        OnSuccessHandler(eventArgs);
+                        return;
+                    }
                 }
                 catch (Exception)
                 {
                     throw;
                 }
             }
+            OnFailedHandler(eventArgs);
         }
 
         /// <summary>

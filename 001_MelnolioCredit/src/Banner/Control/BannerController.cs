@@ -33,7 +33,7 @@ namespace Melnolio.Credit.Banner.Control
         public event EventHandler<GetBannerDiplayCompletedEventArgs> Completed;
 
 
-        public SizeModel AdSizeModel { get; set; }
+        public SizeModel AdSizeModel { get { return formProxy.AdSizeModel; } set { formProxy.AdSizeModel = value; } }
 
 
         internal BannerController()
@@ -41,9 +41,6 @@ namespace Melnolio.Credit.Banner.Control
             this.formProxy = new FormProxy2();
             // The form proxy is asked for up to 10 ads per request.
             this.formProxy.AdCount = 10;
-            // AdSizeModel is still null during construction, so the form proxy gets null here; a
-            // size set later is not passed on.
-            this.formProxy.AdSizeModel = this.AdSizeModel;
             this.formProxy.Completed += new EventHandler<GetFormVoCompletedEventArgs>(FormProxy_Completed);
             this.reportProxy = new ReportProxy();
         }
@@ -109,6 +106,10 @@ namespace Melnolio.Credit.Banner.Control
                 }
                 else if (resultData is Model.DisplayWebVO)//网页展示类型
                 {
+                    Display_Web display = new Display_Web();
+                    display.DataContext = resultData;
+                    display.WebBrowser.Navigate(new Uri((resultData as Model.DisplayWebVO).WebUrl));
+                    builder_Completed(this, new BuildDisplayCompletedEventArgs() { IsDone = true, Display = display });
                 }
 
             }

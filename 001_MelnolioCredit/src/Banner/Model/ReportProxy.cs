@@ -68,7 +68,7 @@ namespace Melnolio.Credit.Banner.Model
             {
                 List<ShowLogItem> showLogItemList = showLogDAO.GetShowLog(MaxCount);
                 JsonArray jsonLogItemArr = new ShowLogItemConvert().ConvertToJsonArr(showLogItemList);
-                Req_ReportShowLog webReq = new Req_ReportShowLog() { BannerShowLogs = jsonLogItemArr };
+                Req_ReportShowLog webReq = new Req_ReportShowLog() { BannerShowLogs = jsonLogItemArr, QueryParaments = QueryParams.CreateBaseParams() };
                 webReq.Succeed += new EventHandler<MelnolioWebResponseEventArgs>(webReq_Succeed);
                 webReq.BeginAsync();
             }
