@@ -128,7 +128,8 @@ namespace Melnolio.Credit.Common
                     else
                     {
                         Uri locationUri = new Uri(location, UriKind.RelativeOrAbsolute);
-                        if (locationUri.AbsolutePath == "/") location = location.TrimEnd('/'); // .NET reads "mtel://123" as "mtel://123/"
+                        //.NET 把 "mtel://123" 读成 "mtel://123/"，去掉补上的 "/"
+                        if (locationUri.AbsolutePath == "/") location = location.TrimEnd('/');
 
                         String scheme = locationUri.Scheme;
                         //首先判断当前是否为Http，如果为http，则走正常流程

@@ -1,7 +1,6 @@
 // Stand-in for the phone itself, as its host sees it: the UI thread, the printed side effects, message-box answers, launching the app, the back key and exit.
 using System;
 using System.Collections.Concurrent;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -54,8 +53,7 @@ namespace Microsoft.Phone.Host
                 Application app = createApp();
                 app.RaiseStartup();
                 if (app.RootVisual == null) app.RootVisual = new PhoneApplicationFrame();
-                string manifest = Path.Combine(PackageDirectory, "Properties", "WMAppManifest.xml");
-                if (!File.Exists(manifest)) manifest = Path.Combine(PackageDirectory, "WMAppManifest.xml");
+                string manifest = new System.Xml.XmlXapResolver().ResolveUri(null, "WMAppManifest.xml").LocalPath;
                 XElement task = XDocument.Load(manifest).Descendants().First(e => e.Name.LocalName == "DefaultTask");
                 ((PhoneApplicationFrame)app.RootVisual).Navigate(new Uri("/" + (string)task.Attribute("NavigationPage"), UriKind.Relative));
             });
