@@ -152,6 +152,21 @@ namespace Tests
             StandIn.WaitFor(() => new ShowLogDAO().GetAllCount() == 0);   // no config: each log goes alone; let them finish
         }
 
+        // A click takes two taps on the ad's mask: its full-size button shows GotoBtn, which follows the ad's click URL.
+        [Fact]
+        public void BannerAdClickOpensItsLandingPage()
+        {
+            var ad = (Display_Image)Show(Load(() => new AdBanner()), 1);
+            PhoneHost.Invoke(() =>
+            {
+                ad.mask.LayoutRoot.Children.OfType<Button>().First().RaiseClick();
+                ad.mask.GotoBtn.RaiseClick();
+            });
+            StandIn.WaitFor(() => lines.Contains("[browser] http://www.adwall.example/landing/weather.html"));
+            Assert.Contains("[click] http://click.adwall.example/c/a1 -> 302 http://www.adwall.example/landing/weather.html", lines);
+            Assert.IsType<InnerBrowser>(PhoneHost.Invoke(() => ((PhoneApplicationFrame)Application.Current.RootVisual).Content));
+        }
+
         [Fact]
         public void BannerReportsShowLogsInBatchesOfLogWindow()
         {

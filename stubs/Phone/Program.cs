@@ -42,7 +42,7 @@ static class Program
         switch (cmd)
         {
             case "": break;
-            case "tap": case "menu": object o = OnScreen(page, arg); (o as ButtonBase)?.RaiseClick(); (o as IApplicationBarMenuItem)?.RaiseClick(); break;
+            case "tap": case "menu": object o = OnScreen(page, arg); if (o is UIElement u && !(o is ButtonBase)) o = Tree(u).OfType<ButtonBase>().FirstOrDefault(b => b.Visibility == Visibility.Visible); (o as ButtonBase)?.RaiseClick(); (o as IApplicationBarMenuItem)?.RaiseClick(); break;
             case "check": if (OnScreen(page, arg) is ToggleButton t) t.IsChecked = true; break;
             case "back": PhoneHost.PressBack(); break;
             case "answer": PhoneHost.Answers.Enqueue(arg == "cancel" ? MessageBoxResult.Cancel : MessageBoxResult.OK); break;
@@ -55,10 +55,11 @@ static class Program
         }
     }
 
-    // The named element if a person can reach it now: shown on the page, or an item of the shown application bar.
+    // The named element if a person can reach it now: shown on the page (a name the page does not know is looked for in its tree,
+    // such as one inside a control's own XAML), or an item of the shown application bar.
     static object OnScreen(PhoneApplicationPage page, string name)
     {
-        object target = page.FindName(name);
+        object target = page.FindName(name) ?? Tree(page).OfType<FrameworkElement>().FirstOrDefault(e => e.Name == name && e.Visibility == Visibility.Visible);
         if (target is UIElement u ? Tree(page).Contains(u) && u.Visibility == Visibility.Visible : target is IApplicationBarMenuItem && page.ApplicationBar.IsVisible) return target;
         Console.WriteLine("not on screen: " + name);
         return null;
