@@ -224,6 +224,17 @@ namespace Tests
             Assert.IsType<PM.About>(Get(p => p));
         }
 
+        // Back on the main page loads it again; it keeps its one banner.
+        [Fact]
+        public void BackFromAboutKeepsOneBanner()
+        {
+            Beijing();
+            Tap("aboutitem");
+            PhoneHost.PressBack();
+            Assert.IsType<PM.MainPage>(Get(p => p));
+            Assert.IsType<AdBanner>(Get(p => ((Grid)p.FindName("GMiDi")).Children.Single()));
+        }
+
         [Fact]
         public void BackOnTheChoiceScreenAsksStaysOnCancelAndExitsOnOk()
         {

@@ -46,11 +46,11 @@ namespace PM
             // swallows the key.
             BackKeyPress += new EventHandler<System.ComponentModel.CancelEventArgs>(MainPage_BackKeyPress);
             Loaded += new RoutedEventHandler(MainPage_Loaded);
+            InitAdBanner();
         }
         #region 初始化
         /// <summary>
-        /// Runs on every Loaded event, so the network check and the ad banner setup repeat each
-        /// time the page loads.
+        /// Runs on every Loaded event, so the network check repeats each time the page loads.
         /// </summary>
         public void MainPage_Loaded(object sender, System.EventArgs e)
         {
@@ -59,7 +59,6 @@ namespace PM
                 MessageBox.Show("请打开可用的网络连接，再次登录。");
                 App.Quit();
             }
-            InitAdBanner();
         }
         /// <summary>
         /// Both overlays are plain elements on this page, so Back would leave the page unless the
@@ -1159,8 +1158,7 @@ namespace PM
         #endregion
         #region 广告服务
         /// <summary>
-        /// Adds a 460×72 banner into GMiDi. It runs on every Loaded event, so a second load adds
-        /// another banner.
+        /// Adds a 460×72 banner into GMiDi, once for the page.
         /// </summary>
         private void InitAdBanner()
         {
