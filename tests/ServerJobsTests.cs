@@ -73,7 +73,7 @@ namespace Tests
         }
 
         // InnerBrowser.Dict is keyed by the time to the second: wait for a second no page has used yet.
-        static void NextSecond() => StandIn.WaitFor(() => !PhoneHost.Invoke(() => InnerBrowser.Dict.ContainsKey(DateTime.Now.ToString())));
+        internal static void NextSecond() => StandIn.WaitFor(() => !PhoneHost.Invoke(() => InnerBrowser.Dict.ContainsKey(DateTime.Now.ToString())));
 
         // Waits for a new InnerBrowser in the root frame, checks its kind and that its WebBrowser shows its Dict entry; returns the entry.
         string Shown(string kind)

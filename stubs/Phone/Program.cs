@@ -42,7 +42,7 @@ static class Program
         switch (cmd)
         {
             case "": break;
-            case "tap": case "menu": object o = OnScreen(page, arg); if (o is UIElement u && !(o is ButtonBase)) o = Tree(u).OfType<ButtonBase>().FirstOrDefault(b => b.Visibility == Visibility.Visible); (o as ButtonBase)?.RaiseClick(); (o as IApplicationBarMenuItem)?.RaiseClick(); break;
+            case "tap": case "menu": object o = OnScreen(page, arg); if (o is UIElement u && !(o is ButtonBase)) o = Shown<ButtonBase>(u); (o as ButtonBase)?.RaiseClick(); (o as IApplicationBarMenuItem)?.RaiseClick(); break;
             case "check": if (OnScreen(page, arg) is ToggleButton t) t.IsChecked = true; break;
             case "back": PhoneHost.PressBack(); break;
             case "answer": PhoneHost.Answers.Enqueue(arg == "cancel" ? MessageBoxResult.Cancel : MessageBoxResult.OK); break;
@@ -65,9 +65,9 @@ static class Program
         return null;
     }
 
-    static T Shown<T>(PhoneApplicationPage page) where T : UIElement
+    static T Shown<T>(UIElement root) where T : UIElement
     {
-        T found = Tree(page).OfType<T>().FirstOrDefault(e => e.Visibility == Visibility.Visible);
+        T found = Tree(root).OfType<T>().FirstOrDefault(e => e.Visibility == Visibility.Visible);
         if (found == null) Console.WriteLine("not on screen: " + typeof(T).Name);
         return found;
     }
