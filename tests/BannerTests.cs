@@ -77,7 +77,7 @@ namespace Tests
 
         // Puts the banner on the page: Loaded starts its timer, whose first tick shows an ad. Once that one is in, the banner
         // leaves the page, which stops the timer, and TestGetContent takes the tick's place (the same GetDisplayAsync) without its 5 s wait.
-        AdBanner Load(Func<AdBanner> create)
+        AdBanner Load(Func<AdBanner> create, bool stay = false)
         {
             AdBanner banner = PhoneHost.Invoke(() =>
             {
@@ -88,7 +88,7 @@ namespace Tests
                 return b;
             });
             StandIn.WaitFor(() => PhoneHost.Invoke(() => shown.Count) == 1);
-            PhoneHost.Invoke(() => panel.Children.Remove(banner));
+            if (!stay) PhoneHost.Invoke(() => panel.Children.Remove(banner));
             return banner;
         }
 
@@ -180,7 +180,7 @@ namespace Tests
             Func<int> count = () => new ShowLogDAO().GetAllCount();
             string begin = new DateTimeUtil().GetFormatDateTimeString(DateTime.Now);
 
-            // The first ad comes in without a turn and is not logged; each later one is logged once its turn ends.
+            // Each ad is logged once the next one has turned in.
             AdBanner banner = Load(() => new AdBanner());
             var ids = new List<string> { Id(Show(banner, 1)) };
             for (int n = 2; n <= 1 + window; n++)
@@ -192,10 +192,11 @@ namespace Tests
             }
             StandIn.WaitFor(() => batches.Count == before + 1 && count() == 0);
             var sent = batches[before];
-            Assert.Equal(ids.Skip(1), sent.Select(l => l.BannerId));
+            Assert.Equal(ids.Take(window), sent.Select(l => l.BannerId));
             string end = new DateTimeUtil().GetFormatDateTimeString(DateTime.Now);
-            var times = new[] { begin }.Concat(sent.SelectMany(l => new[] { l.StartTime, l.EndTime })).Append(end).ToList();
-            Assert.Equal(times.OrderBy(t => t, StringComparer.Ordinal), times);
+            var starts = new[] { begin }.Concat(sent.Select(l => l.StartTime)).ToList();
+            Assert.Equal(starts.OrderBy(t => t, StringComparer.Ordinal), starts);
+            Assert.All(sent, l => Assert.True(string.CompareOrdinal(l.StartTime, l.EndTime) <= 0 && string.CompareOrdinal(l.EndTime, end) <= 0));
 
             // Refused for a wrong token: the logs stay and go in the next batch.
             MelnolioConfig.AppSecret = secret + "x";
@@ -203,12 +204,38 @@ namespace Tests
             StandIn.WaitFor(() => lines.Any(l => l.StartsWith("[showlog]") && l.EndsWith("refused: wrong token")));
             Assert.Equal((window, before + 1), (count(), batches.Count));
             var kept = new ShowLogItemConvert().ConvertToJsonArr(new ShowLogDAO().GetShowLog(10)).Select(j => new server::ShowLog((string)j["bannerId"], (string)j["stime"], (string)j["etime"])).ToList();
-            Assert.Equal(ids.Skip(1 + window), kept.Select(l => l.BannerId));
+            Assert.Equal(ids.Skip(window).Take(window), kept.Select(l => l.BannerId));
             MelnolioConfig.AppSecret = secret;
             ids.Add(Id(Show(banner, 2 + 2 * window)));
             StandIn.WaitFor(() => batches.Count == before + 2 && count() == 1);
             Assert.Equal(kept, batches[before + 1]);
-            Assert.Equal(ids.Last(), new ShowLogDAO().GetShowLog(10).Single().Id);
+            Assert.Equal(ids[ids.Count - 2], new ShowLogDAO().GetShowLog(10).Single().Id);
+        }
+
+        // Logs that come in together once the window is reached go in one batch, each log once.
+        [Fact]
+        public void ShowLogsAddedTogetherAreReportedOnce()
+        {
+            MelnolioConfig.DevUserConfig = new DevUserConfig { LogWindow = 2 };
+            var batches = StandIn.Web.ShowLogs.GetOrAdd(MelnolioConfig.Imei, k => new List<List<server::ShowLog>>());
+            int before = batches.Count;
+            var proxy = new ReportProxy();
+            DateTime now = DateTime.Now;
+            foreach (string id in new[] { "a", "b", "c" })
+                proxy.AddShowLog(new ShowLogItem { Id = id, StartTime = now, EndTime = now });
+            StandIn.WaitFor(() => batches.Count > before && new ShowLogDAO().GetAllCount() == 1);
+            System.Threading.Thread.Sleep(500);
+            Assert.Equal(before + 1, batches.Count);
+            Assert.Equal("a,b,c", string.Join(",", batches[before].Select(l => l.BannerId).Append(new ShowLogDAO().GetShowLog(10).Single().Id).OrderBy(i => i)));
+        }
+
+        [Fact]
+        public void BannerTurnsToTheNextAdAfterTheConfiguredInterval()
+        {
+            MelnolioConfig.DevUserConfig = new DevUserConfig { AdkViewInterval = 1 };
+            AdBanner banner = Load(() => new AdBanner(), stay: true);
+            StandIn.WaitFor(() => PhoneHost.Invoke(() => shown.Count) == 2, 4);
+            PhoneHost.Invoke(() => panel.Children.Remove(banner));
         }
     }
 }

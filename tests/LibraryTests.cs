@@ -271,6 +271,7 @@ namespace Tests
             public bool Waits;
             public override void Execute() { Log.Add(Name); if (!Waits) Done(); }
             public void Done() => OnCompletedHandler(new TaskCompletedEventArgs());
+            public void Fail() => OnFailedHandler(new MelnolioFailedEventArgs());
         }
 
         [Fact]
@@ -294,6 +295,16 @@ namespace Tests
             empty.Completed += (s, e) => done++;
             empty.Execute();
             Assert.Equal(1, done);
+
+            // A failed task fails the sequence, and the tasks after it do not start.
+            var f = new Step { Log = log, Name = "f", Waits = true };
+            var failing = new TaskSequence { TaskQueue = new Queue<TaskUnit>(new TaskUnit[] { f, new Step { Log = log, Name = "g" } }) };
+            int failed = 0;
+            failing.Completed += (s, e) => done++;
+            failing.Failed += (s, e) => failed++;
+            failing.Execute();
+            f.Fail();
+            Assert.Equal(("a,b,c,f", 1, 1), (string.Join(",", log), done, failed));
         }
 
         static readonly string[] Bools = { "showScoreInAppList", "pushAdShowScore", "autoPushAd", "pushApiSwitch", "pushAdAutoDown",

@@ -53,6 +53,7 @@ namespace Tests
             PhoneHost.PackageDirectory = package;
             (MelnolioConfig.AppId, MelnolioConfig.AppSecret, MelnolioConfig.MaxFormShowSequence, MelnolioConfig.DevUserConfig) = (appId, secret, sequence, config);
             Directory.Delete(dir, true);
+            Assert.DoesNotContain(lines, l => l.StartsWith("[crash]"));
         }
 
         static IsolatedStorageSettings Settings => IsolatedStorageSettings.ApplicationSettings;
@@ -134,6 +135,29 @@ namespace Tests
             Assert.Equal((true, activations + 1), ((bool)Settings["isActived"], Activations));
         }
 
+        // Init's tasks on a refused request, a lost network and a reply that is not JSON: each fails, so its sequence stops.
+        [Theory]
+        [InlineData(true, "refused")]
+        [InlineData(true, null)]
+        [InlineData(true, "<html>busy</html>")]
+        [InlineData(false, "refused")]
+        [InlineData(false, null)]
+        public void InitTasksFailOnAFailedRequest(bool activation, string body)
+        {
+            NotActivated();
+            TaskUnit task = activation ? new ActiveTask() : new InitAppConfTask();
+            int failed = 0, completed = 0;
+            task.Failed += (s, e) => failed++;
+            task.Completed += (s, e) => completed++;
+            if (body == "refused") MelnolioConfig.AppSecret = secret + "x";
+            using (body == "refused" ? null : new StandIn.Odd(body))
+            {
+                PhoneHost.Invoke(task.Execute);
+                StandIn.WaitFor(() => failed == 1);
+            }
+            Assert.Equal((0, false, null), (completed, (bool)Settings["isActived"], MelnolioConfig.DevUserConfig));
+        }
+
         [Fact]
         public void ScoresQueryAddAndSubtractCarryTheServersBalance()
         {
@@ -154,12 +178,18 @@ namespace Tests
             Assert.Equal(sub.CurrentScores, Points);
         }
 
-        [Fact]
-        public void QueryScoresFailsWhenTheServerRefusesTheToken()
+        [Theory]
+        [InlineData(null)]
+        [InlineData("<html>busy</html>")]
+        [InlineData("{\"score\":\"many\"}")]
+        public void QueryScoresFailsWhenTheServerRefusesTheTokenOrItsReplyIsUnreadable(string body)
         {
-            MelnolioConfig.AppSecret = secret + "x";
-            PhoneHost.Invoke(offers.QueryScoresAsync);
-            Assert.False(Next<QueryScoresEventArgs>().IsSuccess);
+            if (body == null) MelnolioConfig.AppSecret = secret + "x";
+            using (body == null ? null : new StandIn.Odd(body))
+            {
+                PhoneHost.Invoke(offers.QueryScoresAsync);
+                Assert.False(Next<QueryScoresEventArgs>().IsSuccess);
+            }
         }
 
         [Fact]
@@ -214,6 +244,63 @@ namespace Tests
                 Thread.Sleep(1500);
                 Assert.Empty(Opened("sms", "call", "navigate"));
             }
+        }
+
+        // Two clicks within one second on a page of many multi-byte characters: each shows the whole page under its own entry.
+        [Fact]
+        public void ClicksWithinOneSecondEachShowTheWholePage()
+        {
+            string html = "<html><body>" + string.Concat(Enumerable.Repeat("空气质量很好。", 300)) + "</body></html>";
+            int before = PhoneHost.Invoke(() => InnerBrowser.Dict.Count);
+            using (new StandIn.Odd(html))
+            {
+                PhoneHost.Invoke(() => { for (int i = 0; i < 2; i++) new RedirectHandler { MelnolioUrl = "http://click.adwall.example/c/a2" }.BeginRedirectAsync(); });
+                StandIn.WaitFor(() => PhoneHost.Invoke(() => InnerBrowser.Dict.Count) == before + 2);
+            }
+            Assert.Equal(new[] { html, html }, PhoneHost.Invoke(() => InnerBrowser.Dict.Values.Skip(before).ToArray()));
+        }
+
+        // Back to InnerBrowser after the app was tombstoned: its entry is gone, and the page shows nothing.
+        [Fact]
+        public void InnerBrowserWithoutItsEntryShowsNothing()
+        {
+            foreach (string kind in new[] { InnerBrowser.KIND_WEB_URL, InnerBrowser.KIND_HTML_CONTENT })
+            {
+                PhoneHost.Invoke(() => frame.Navigate(new Uri("/Melnolio.Credit;component/Common/InnerBrowser.xaml?dateTime=0&kind=" + kind, UriKind.Relative)));
+                Assert.Null(PhoneHost.Invoke(() => (object)((InnerBrowser)frame.Content).WebBrowser.Source ?? ((InnerBrowser)frame.Content).WebBrowser.Html));
+            }
+        }
+
+        // A getform reply with no ad list, with one of another type, or with only an ad that has already expired: one request, one answer.
+        [Theory]
+        [InlineData("")]
+        [InlineData(",\"adList\":{}")]
+        [InlineData(",\"adList\":[{\"id\":\"x\",\"name\":\"n\",\"showType\":\"AD_SHOW_BANNER\",\"clickEffect\":\"msms://1\",\"expireTime\":0,\"bannerPicUrl\":\"b.png\"}]")]
+        public void BannerFormRequestEndsOnAReplyWithoutAUsableAd(string adList)
+        {
+            LibraryTests.FreshDb();
+            var proxy = new FormProxy2 { AdSizeModel = SizeModel.Size_460_X_72, AdCount = 10 };
+            int answers = 0;
+            proxy.Completed += (s, e) => answers++;
+            using (var odd = new StandIn.Odd("{\"optCode\":{\"code\":0,\"desc\":\"ok\"}" + adList + "}"))
+            {
+                PhoneHost.Invoke(proxy.GetFormVoAsync);
+                StandIn.WaitFor(() => answers == 1);
+                Thread.Sleep(500);
+                Assert.Equal((1, 1), (odd.Requests, answers));
+            }
+        }
+
+        [Fact]
+        public void ImageDownloadThatFailsLeavesTheAppRunning()
+        {
+            using (var odd = new StandIn.Odd(null))
+            {
+                PhoneHost.Invoke(() => new ImageUtil().DownloadImage("http://img.adwall.example/images/460x72.png"));
+                StandIn.WaitFor(() => odd.Requests > 0);
+                Thread.Sleep(500);
+            }
+            Assert.False(PhoneHost.HasExited);
         }
 
         [Fact]

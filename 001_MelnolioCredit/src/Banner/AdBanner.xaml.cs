@@ -95,7 +95,7 @@ namespace Melnolio.Credit.Banner
                     this.controller.GetDisplayAsync();
 
                     //Next Interval ,beat 和效率
-                    timer.Interval = TimeSpan.FromSeconds(5);
+                    timer.Interval = TimeSpan.FromSeconds(SwitchInterval);
                 };
                
             }
@@ -139,6 +139,8 @@ namespace Melnolio.Credit.Banner
             }
             else
             {
+                //转出的广告的展示记录
+                Common.ShowLogItem shownLogItem = curShowLogItem;
                 CubicTransformer transformer = new CubicTransformer()
                 {
                     TweenToward = toward,
@@ -167,25 +169,25 @@ namespace Melnolio.Credit.Banner
                         OnSwitchAdHandler(new EventArgs());
                     }
 
-                    if (curShowLogItem != null)
+                    if (shownLogItem != null)
                     {
-                        curShowLogItem.EndTime = DateTime.Now;
-                        preShowLogItem = curShowLogItem;
+                        shownLogItem.EndTime = DateTime.Now;
+                        preShowLogItem = shownLogItem;
                         controller.AddShowLog(preShowLogItem);//加入显示列表
                     }
 
                 };
 
-                curShowLogItem = new Common.ShowLogItem()
-                                {
-                                    Id = ((adContent as UserControl).DataContext as Melnolio.Credit.Banner.Model.FormVO).Id,
-                                    StartTime = DateTime.Now
-                                };
-
                 transformer.Begin();
 
               
             }
+
+            curShowLogItem = new Common.ShowLogItem()
+                            {
+                                Id = ((adContent as UserControl).DataContext as Melnolio.Credit.Banner.Model.FormVO).Id,
+                                StartTime = DateTime.Now
+                            };
 
         }
         public event EventHandler<EventArgs> SwitchAd;

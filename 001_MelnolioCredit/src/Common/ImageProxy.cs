@@ -111,6 +111,7 @@ namespace Melnolio.Credit.Common
                 // SetSource decodes the downloaded stream here, so PixelWidth and PixelHeight are
                 // known before saving.
                 bmpImage.SetSource(stream);
+                stream.Close();
 
                 //保存图片.
                 SaveToIsolated(uri, bmpImage);

@@ -24,9 +24,12 @@ namespace Melnolio.Credit.Common
         void webClient_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
         {
             WebClient client = sender as WebClient;
-            // Reading Result rethrows the request's error when the download failed; the stream is
-            // not used.
-            Stream stream = e.Result;
+            // Result is read only when the download succeeded, since it rethrows the request's error
+            // otherwise; the stream is not used.
+            if (e.Error == null)
+            {
+                Stream stream = e.Result;
+            }
         }
 
     }

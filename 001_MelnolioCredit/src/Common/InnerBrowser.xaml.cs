@@ -86,13 +86,17 @@ namespace Melnolio.Credit.Common
                 {
                     case "htmlContent":
                         {
-                            String htmlContent = Dict[dt];
-                            WebBrowser.NavigateToString(htmlContent);
+                            // The entry is gone when the app comes back from being tombstoned.
+                            String htmlContent;
+                            if (Dict.TryGetValue(dt, out htmlContent))
+                                WebBrowser.NavigateToString(htmlContent);
                         }
                         break;
                     case "webUrl":
                         {
-                            String url = Dict[dt];
+                            String url;
+                            if (!Dict.TryGetValue(dt, out url))
+                                break;
 
                             Uri uri = new Uri(url, UriKind.RelativeOrAbsolute);
                             WebBrowser.Navigate(uri);

@@ -159,6 +159,7 @@ namespace Melnolio.Credit.Common
                             default:
                                 break;
                         }
+                        response.Close();
                     }
                     return;
                 }
@@ -175,8 +176,11 @@ namespace Melnolio.Credit.Common
             }
             catch (Exception ex)
             {
-                //什么都不做 ,让回调上去处理 
-
+                // The request failed: tell the listener, if any.
+                if (Completed != null)
+                {
+                    Completed(this, new RedirectCompletedEventArgs() { IsDone = false, Data = ex });
+                }
             }
         }
 
@@ -193,7 +197,10 @@ namespace Melnolio.Credit.Common
                 // Read the HTML page.
                 if (read > 0)
                 {
-                    myRequestState.requestData.Append(Encoding.UTF8.GetString(myRequestState.BufferRead, 0, read));
+                    // The decoder keeps a character split between two reads until its last bytes come.
+                    char[] chars = new char[myRequestState.decoder.GetCharCount(myRequestState.BufferRead, 0, read)];
+                    myRequestState.decoder.GetChars(myRequestState.BufferRead, 0, read, chars, 0);
+                    myRequestState.requestData.Append(chars);
                     IAsyncResult asynchronousResult = responseStream.BeginRead(myRequestState.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), myRequestState);
                     return;
                 }
@@ -210,9 +217,14 @@ namespace Melnolio.Credit.Common
                     responseStream.Close();
                 }
             }
-            catch (WebException e)
+            catch (Exception e)
             {
-
+                // Reading failed: close the stream and tell the listener, if any.
+                ((RequestState)asyncResult.AsyncState).streamResponse.Close();
+                if (Completed != null)
+                {
+                    Completed(this, new RedirectCompletedEventArgs() { IsDone = false, Data = e });
+                }
             }
         }
 
@@ -266,7 +278,7 @@ namespace Melnolio.Credit.Common
 
             Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    String key = DateTime.Now.ToString();
+                    String key = DateTime.Now.Ticks.ToString();
                     InnerBrowser.Dict.Add(key, webUri.ToString());
                     PhoneApplicationFrame pFrame = Application.Current.RootVisual as PhoneApplicationFrame;
                     pFrame.Source = new Uri("/Melnolio.Credit;component/Common/InnerBrowser.xaml?dateTime=" + key + "&kind=" + InnerBrowser.KIND_WEB_URL, UriKind.RelativeOrAbsolute);
@@ -279,7 +291,7 @@ namespace Melnolio.Credit.Common
 
             Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
-                String key = DateTime.Now.ToString();
+                String key = DateTime.Now.Ticks.ToString();
                 InnerBrowser.Dict.Add(key, htmlContent);
                 PhoneApplicationFrame pFrame = Application.Current.RootVisual as PhoneApplicationFrame;
                 pFrame.Source = new Uri("/Melnolio.Credit;component/Common/InnerBrowser.xaml?dateTime=" + key + "&kind=" + InnerBrowser.KIND_HTML_CONTENT, UriKind.RelativeOrAbsolute);

@@ -13,12 +13,14 @@ namespace Melnolio.Credit.Common
         public HttpWebRequest request;
         public HttpWebResponse response;
         public Stream streamResponse;
+        public Decoder decoder;
         public RequestState()
         {
             BufferRead = new byte[BUFFER_SIZE];
             requestData = new StringBuilder("");
             request = null;
             streamResponse = null;
+            decoder = Encoding.UTF8.GetDecoder();
         }
     }
 }

@@ -3,6 +3,7 @@ using System.IO.IsolatedStorage;
 using System.Diagnostics;
 
 using Melnolio.Credit.Web;
+using Melnolio.Credit.Common;
 
 namespace Melnolio.Credit.Task
 {
@@ -79,12 +80,12 @@ namespace Melnolio.Credit.Task
         }
 
         /// <summary>
-        /// A failure raises no completion event, so a sequence waiting on this task does not move
-        /// on.
+        /// A failure is reported through Failed, so a sequence waiting on this task stops there.
         /// </summary>
         void webReq_OnFailedEvent(object sender, MelnolioWebResponseEventArgs e)
         {
             Debug.WriteLine("Execute ActiveTask Failed !");
+            this.OnFailedHandler(new MelnolioFailedEventArgs());
         }
         #endregion
     }

@@ -13,13 +13,13 @@ namespace Melnolio.Credit.Task
             base.Execute();
             Req_GetAppConf appConfReq = new Req_GetAppConf();
             appConfReq.Succeed += WebReq_Succeed;
+            appConfReq.Failed += WebReq_Failed;
             appConfReq.BeginAsync();
 
         }
 
         /// <summary>
-        /// Only success with a non-null result completes the task; no Failed handler is attached,
-        /// so on failure the task never reports completion.
+        /// Only success with a non-null result completes the task; anything else fails it.
         /// </summary>
         void WebReq_Succeed(object sender, MelnolioWebResponseEventArgs e)
         {
@@ -28,6 +28,15 @@ namespace Melnolio.Credit.Task
                 MelnolioConfig.DevUserConfig = e.Result as DevUserConfig;
                 OnCompletedHandler(new TaskCompletedEventArgs());
             }
+            else
+            {
+                OnFailedHandler(new MelnolioFailedEventArgs());
+            }
+        }
+
+        void WebReq_Failed(object sender, MelnolioWebResponseEventArgs e)
+        {
+            OnFailedHandler(new MelnolioFailedEventArgs());
         }
     }
 }

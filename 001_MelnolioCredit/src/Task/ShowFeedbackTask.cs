@@ -20,9 +20,9 @@ namespace Melnolio.Credit.Task
         {
             string url = URL_FEEDBACK + "?" + QueryParams.CreateBaseParams().ToQueryString();
 
-            // The timestamp keys the URL in InnerBrowser.Dict; two calls within the same second
-            // would add the same key and throw.
-            string kind = DateTime.Now.ToString();
+            // The timestamp in ticks keys the URL in InnerBrowser.Dict, so two calls within the same
+            // second get keys of their own.
+            string kind = DateTime.Now.Ticks.ToString();
             InnerBrowser.Dict.Add(kind, url);
             Uri innerBrowserUri = new Uri("/Melnolio.Credit;component/Common/InnerBrowser.xaml?kind=webUrl&dateTime=" + kind, UriKind.RelativeOrAbsolute);
 

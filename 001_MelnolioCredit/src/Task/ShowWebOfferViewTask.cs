@@ -29,10 +29,9 @@ namespace Melnolio.Credit.Task
             string url = URL_WEB_OFFER_VIEW + "?" + queryParams.ToQueryString();
 
             //显示webOffer
-            string key = DateTime.Now.ToString();
-            // The key is the current time as text, which InnerBrowser uses to look up the URL; two
-            // calls within the same displayed second produce the same key, and Dictionary.Add then
-            // throws.
+            string key = DateTime.Now.Ticks.ToString();
+            // The key is the current time in ticks, which InnerBrowser uses to look up the URL, so
+            // two calls within the same second get keys of their own.
             InnerBrowser.Dict.Add(key, url);
             Uri innerBrowserUri = new Uri("/Melnolio.Credit;component/Common/InnerBrowser.xaml?kind=webUrl"
                                               + "&dateTime=" + key,

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Melnolio.Credit.Common;
 
 namespace Melnolio.Credit.Task
 {
@@ -29,6 +30,7 @@ namespace Melnolio.Credit.Task
             // handler can match it.
             TaskUnit tempTask = TaskQueue.Peek();
             tempTask.Completed += new EventHandler<TaskCompletedEventArgs>(tempTask_Completed);
+            tempTask.Failed += new EventHandler<MelnolioFailedEventArgs>(tempTask_Failed);
             tempTask.Execute();
         }
 
@@ -44,6 +46,7 @@ namespace Melnolio.Credit.Task
                 {
                     TaskUnit nextTask = TaskQueue.Peek();
                     nextTask.Completed += new EventHandler<TaskCompletedEventArgs>(tempTask_Completed);
+                    nextTask.Failed += new EventHandler<MelnolioFailedEventArgs>(tempTask_Failed);
                     nextTask.Execute();
                 }
                 else
@@ -51,6 +54,17 @@ namespace Melnolio.Credit.Task
                     //任务列表完成，调用自身携带的Completed事件
                     OnCompletedHandler(new TaskCompletedEventArgs());
                 }
+            }
+        }
+
+        /// <summary>
+        /// A failed current task stops the sequence: the tasks after it are not started.
+        /// </summary>
+        private void tempTask_Failed(object sender, MelnolioFailedEventArgs e)
+        {
+            if (TaskQueue.Peek().Equals(sender))
+            {
+                OnFailedHandler(e);
             }
         }
 

@@ -31,12 +31,21 @@ namespace Melnolio.Credit.Web
 
         void client_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
-            // On a network error no event is raised, so listeners see neither success nor failure.
+            // A network error, or a reply that is not a JSON object with code and desc, is reported
+            // as failure.
             if (e.Error == null)
             {
-                // A reply that is not a JSON object gives null here and OptCode.Parse then throws.
-                JsonObject json = JsonValue.Parse(e.Result) as JsonObject;
-                OptCode optCode = OptCode.Parse(json);
+                OptCode optCode;
+                try
+                {
+                    JsonObject json = JsonValue.Parse(e.Result) as JsonObject;
+                    optCode = OptCode.Parse(json);
+                }
+                catch (Exception)
+                {
+                    OnFailedHandler(new MelnolioWebResponseEventArgs());
+                    return;
+                }
                 MelnolioWebResponseEventArgs eventArgs = new MelnolioWebResponseEventArgs();
                 eventArgs.CodeDesc = optCode;
 
@@ -55,6 +64,10 @@ namespace Melnolio.Credit.Web
 	            }
 
                 
+            }
+            else
+            {
+                OnFailedHandler(new MelnolioWebResponseEventArgs());
             }
         }
 

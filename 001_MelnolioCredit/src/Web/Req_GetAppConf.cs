@@ -68,8 +68,12 @@ namespace Melnolio.Credit.Web
                 }
                 catch (Exception)
                 {
-                    throw;
+                    OnFailedHandler(new MelnolioWebResponseEventArgs());
                 }
+            }
+            else
+            {
+                OnFailedHandler(new MelnolioWebResponseEventArgs());
             }
         }
 

@@ -58,12 +58,15 @@ namespace Melnolio.Credit.Web
         }
 
         /// <summary>
-        /// On error the request finishes without calling either the success or the failed handler.
+        /// On error the request reports failure.
         /// </summary>
         void webClient_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
             if (e.Error != null)
+            {
+                OnFailedHandler(new MelnolioWebResponseEventArgs());
                 return;
+            }
             string str = e.Result;
             MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(str));//创建内存流对象
             // A top-level JSON value that is not an object gives null here.
@@ -72,8 +75,11 @@ namespace Melnolio.Credit.Web
             OptCode opt = OptCode.Parse(jsonObject["optCode"] as JsonObject);
             List<FormItem> adList = new List<FormItem>();
             
-            JsonArray adArray = jsonObject["adList"] as JsonArray;
-            foreach (JsonObject item in adArray)
+            // A reply without an ad list array keeps no ad.
+            JsonValue adValue;
+            jsonObject.TryGetValue("adList", out adValue);
+            JsonArray adArray = adValue as JsonArray;
+            foreach (JsonObject item in adArray ?? new JsonArray())
             {
                 FormItem formItem = new FormItemFactory().Create(item);
                 // Every ad gets the pixel size that was requested, whatever size the server item

@@ -37,8 +37,7 @@ namespace Melnolio.Credit.Web
 
         private void webClient_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
-            // There is no catch block: a parse failure or a non-numeric score escapes this handler
-            // and is not reported as a failure.
+            // A parse failure or a non-numeric score is caught and reported as a failure below.
             try
             {
                 if (e.Error == null)
@@ -57,13 +56,16 @@ namespace Melnolio.Credit.Web
                     }
                 }
             }
+            catch (Exception)
+            {
+            }
             finally
             {
                 
             }
 
-            // Reached when the request has an error, the response is not an object, or the
-            // response has no score.
+            // Reached when the request has an error, the response is not an object, has no score,
+            // or cannot be read.
             OnFailedHandler(new MelnolioWebResponseEventArgs());
         }
 

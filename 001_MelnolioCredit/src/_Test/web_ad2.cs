@@ -42,6 +42,7 @@ namespace Melnolio.Credit._Test {
 
                 string location = response.Headers["Location"];
                 requestState.response = response;
+                response.Close();
             } catch (WebException) {
             }
         }

@@ -96,13 +96,10 @@ namespace Melnolio.Credit.Banner.Model
             // The cache is read again after the insert rather than taking an item from the
             // response, so the same usability rules apply to fresh items.
             currentFormItem = new FormDAO(this.AdSizeModel).LoadUseableForm();
-            // Still nothing usable, so the request is sent again; this repeats for as long as the
-            // server returns no usable form.
+            // Still nothing usable, so fall back to the least-shown cached form as on a failure.
             if (currentFormItem == null)
             {
-                webReq.AdCount = AdCount;
-                webReq.AdSizeModel = AdSizeModel;
-                webReq.BeginAsync();
+                loadMinDisplayCountWorker.RunWorkerAsync();
             }
             else
             {

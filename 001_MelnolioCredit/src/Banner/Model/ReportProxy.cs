@@ -36,6 +36,8 @@ namespace Melnolio.Credit.Banner.Model
             }
         }
         private int _maxCount = 1;
+        // A batch is on its way to the server; no other is sent until it is answered.
+        private bool isReporting;
 
         public ReportProxy()
         {
@@ -59,18 +61,23 @@ namespace Melnolio.Credit.Banner.Model
         private void addShowLogWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             ShowLogItem showLogItem = e.Argument as ShowLogItem;
-            ShowLogDAO showLogDAO = new ShowLogDAO();
-
-            showLogDAO.AddLog(showLogItem);
-            // The check is >= so logs left unsent after a failed upload still trigger another
-            // batch on the next add.
-            if (showLogDAO.GetAllCount() >= MaxCount)
+            lock (this)
             {
-                List<ShowLogItem> showLogItemList = showLogDAO.GetShowLog(MaxCount);
-                JsonArray jsonLogItemArr = new ShowLogItemConvert().ConvertToJsonArr(showLogItemList);
-                Req_ReportShowLog webReq = new Req_ReportShowLog() { BannerShowLogs = jsonLogItemArr, QueryParaments = QueryParams.CreateBaseParams() };
-                webReq.Succeed += new EventHandler<MelnolioWebResponseEventArgs>(webReq_Succeed);
-                webReq.BeginAsync();
+                ShowLogDAO showLogDAO = new ShowLogDAO();
+
+                showLogDAO.AddLog(showLogItem);
+                // The check is >= so logs left unsent after a failed upload still trigger another
+                // batch on the next add.
+                if (!isReporting && showLogDAO.GetAllCount() >= MaxCount)
+                {
+                    isReporting = true;
+                    List<ShowLogItem> showLogItemList = showLogDAO.GetShowLog(MaxCount);
+                    JsonArray jsonLogItemArr = new ShowLogItemConvert().ConvertToJsonArr(showLogItemList);
+                    Req_ReportShowLog webReq = new Req_ReportShowLog() { BannerShowLogs = jsonLogItemArr, QueryParaments = QueryParams.CreateBaseParams() };
+                    webReq.Succeed += new EventHandler<MelnolioWebResponseEventArgs>(webReq_Succeed);
+                    webReq.Failed += new EventHandler<MelnolioWebResponseEventArgs>(webReq_Failed);
+                    webReq.BeginAsync();
+                }
             }
         }
 
@@ -78,7 +85,16 @@ namespace Melnolio.Credit.Banner.Model
         {
             // Stored logs are removed only after the server confirms, so a failed report keeps
             // them for the next batch.
-            new ShowLogDAO().DeleteShowLog(MaxCount);
+            lock (this)
+            {
+                new ShowLogDAO().DeleteShowLog(MaxCount);
+                isReporting = false;
+            }
+        }
+
+        void webReq_Failed(object sender, MelnolioWebResponseEventArgs e)
+        {
+            isReporting = false;
         }
 
         private void addShowLogWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)

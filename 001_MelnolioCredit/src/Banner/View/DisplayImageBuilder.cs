@@ -14,8 +14,7 @@ namespace Melnolio.Credit.Banner.View
     {
 
         /// <summary>
-        /// When PicUrl is null, nothing is loaded and Completed is never raised, so the caller
-        /// waits with no result.
+        /// When PicUrl is null, nothing is loaded and Completed reports that no view was built.
         /// </summary>
         public override void BuildAsync(DisplayImageVO vo)
         {
@@ -26,6 +25,10 @@ namespace Melnolio.Credit.Banner.View
                 ImageProxy proxy = new ImageProxy(new Uri(vo.PicUrl));
                 proxy.LoadImageCompleted += new EventHandler<LoadImageCompletedEventArgs>(proxy_LoadImageCompleted);
                 proxy.BeginLoadAsync();
+            }
+            else
+            {
+                OnCompletedhandler(new BuildDisplayCompletedEventArgs() { IsDone = false });
             }
         }
 
