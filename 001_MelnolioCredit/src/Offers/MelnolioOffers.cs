@@ -60,7 +60,7 @@ namespace Melnolio.Credit.Offers
             Req_AddScore posReq = new Melnolio.Credit.Web.Req_AddScore();
             posReq.ChangeValue = addNum;
 
-            AddScoresEventArgs addScoreEventArgs = new AddScoresEventArgs();
+            AddScoresEventArgs addScoreEventArgs = new AddScoresEventArgs() { AddNum = addNum };
             posReq.Succeed += (object sender, MelnolioWebResponseEventArgs e) =>
             {
                 int currentScores = (int)e.Result;
@@ -85,7 +85,7 @@ namespace Melnolio.Credit.Offers
             // becomes -10 and no overflow is possible.
             negativeReq.ChangeValue = -subNum;
 
-            SubScoresEventArgs subScoreEventArgs = new SubScoresEventArgs();
+            SubScoresEventArgs subScoreEventArgs = new SubScoresEventArgs() { SubNum = subNum };
             negativeReq.Succeed += (object sender, MelnolioWebResponseEventArgs e) =>
             {
                 int currentScores = (int)e.Result;

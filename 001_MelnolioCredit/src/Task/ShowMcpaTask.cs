@@ -26,9 +26,9 @@ namespace Melnolio.Credit.Task
             //获取web请求
             Req_CpaAppConf webReq = new Req_CpaAppConf();
             webReq.DownAppIdEncode = this.DownAppIdEncode;
-            // Only success is handled; a failed request leaves the task without showing a page and
-            // without completing.
+            // A failed request shows no page and fails the task.
             webReq.Succeed += new EventHandler<MelnolioWebResponseEventArgs>(WebReq_Succeed);
+            webReq.Failed += (sender, e) => OnFailedHandler(new MelnolioFailedEventArgs());
             webReq.BeginAsync();
         }
 
@@ -37,12 +37,18 @@ namespace Melnolio.Credit.Task
         /// </summary>
         private void WebReq_Succeed(object sender, MelnolioWebResponseEventArgs e)
         {
-            // The server result is taken as the offer URL; new Uri throws if it is not a valid
-            // URI.
-            string cpaGetUrl = e.Result.ToString();
+            // The server result is taken as the offer URL; a result that is not a URI fails the
+            // task.
+            string cpaGetUrl = e.Result as string;
+            Uri cpaUri;
+            if (!Uri.TryCreate(cpaGetUrl, UriKind.Absolute, out cpaUri))
+            {
+                OnFailedHandler(new MelnolioFailedEventArgs());
+                return;
+            }
             
             //展示web页面
-            ShowWebPageByUrl(new Uri(cpaGetUrl));
+            ShowWebPageByUrl(cpaUri);
         }
 
         
@@ -53,9 +59,8 @@ namespace Melnolio.Credit.Task
         {
             Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    // As in the offer wall task, the time-based key collides when two pages open
-                    // within the same second.
-                    string key = DateTime.Now.ToString();
+                    // As in the offer wall task, the key is the time in ticks.
+                    string key = DateTime.Now.Ticks.ToString();
                     InnerBrowser.Dict.Add(key, webUri.ToString());
 
                     PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
