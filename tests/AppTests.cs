@@ -1,6 +1,7 @@
 extern alias server;
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.IsolatedStorage;
@@ -29,6 +30,7 @@ namespace Tests
             null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip });
         static readonly string[] Advice = { "空气质量\n很好", "空气质量\n良好", "空气质量\n一般", "不适宜在外\n时间过长", "建议不要\n外出活动", "请带上\n口罩" };
         readonly ConcurrentQueue<string> lines = new ConcurrentQueue<string>();
+        readonly List<Action> undo = new List<Action>();
 
         public AppTests()
         {
@@ -45,6 +47,7 @@ namespace Tests
         public void Dispose()
         {
             Settle();
+            undo.ForEach(a => a());
             PhoneHost.Reset();
             PhoneHost.Output -= lines.Enqueue;
             Assert.DoesNotContain(lines, l => l.StartsWith("[crash]"));
@@ -66,6 +69,22 @@ namespace Tests
         static void Tap(string name) { PhoneHost.Invoke(() => { object o = Page.FindName(name); (o as ButtonBase)?.RaiseClick(); (o as IApplicationBarMenuItem)?.RaiseClick(); }); }
         static void Check(string name) { PhoneHost.Invoke(() => ((ToggleButton)Page.FindName(name)).IsChecked = true); }
         void Saw(string line) { StandIn.WaitFor(() => lines.Contains(line)); }
+
+        // The stand-in pages serve value under key for this test only.
+        void Serve(JsonNode parent, string key, JsonNode value)
+        {
+            JsonNode old = parent[key];
+            parent[key] = value;
+            undo.Add(() => parent[key] = old);
+        }
+
+        // The city chosen and every page it reads shown.
+        void Go(string choice)
+        {
+            Check(choice);
+            Tap("GoBtn");
+            StandIn.WaitFor(() => Text("CHNumber") != "" && Text("chtime30") != "" && Get(p => p.ApplicationBar.IsVisible));
+        }
 
         // Beijing chosen and all three pages read.
         void Beijing()
@@ -150,6 +169,17 @@ namespace Tests
             Assert.Equal("", Text("USNumber"));
             Assert.False(Get(p => ((Control)p.FindName("CityPivot")).IsEnabled));
             Assert.True(Get(p => p.ApplicationBar.IsVisible));
+        }
+
+        [Fact]
+        public void GoWithBeijingAndNoGovernmentReadingSaysSo()
+        {
+            Serve(StandIn.Web.Readings["ch"], "mean24", null);
+            Check("BJChoice");
+            Tap("GoBtn");
+            Saw("[messagebox] 网速不给力哦! -> OK");
+            StandIn.WaitFor(() => Text("chtime30") != "" && Get(p => p.ApplicationBar.IsVisible));
+            Assert.Equal("", Text("CHNumber"));
         }
 
         [Fact]

@@ -29,6 +29,7 @@ public sealed class StandInServer : IDisposable
     public ConcurrentDictionary<string, int> Points { get; } = new ConcurrentDictionary<string, int>();
     public ConcurrentDictionary<string, List<List<ShowLog>>> ShowLogs { get; } = new ConcurrentDictionary<string, List<List<ShowLog>>>();
     public ConcurrentDictionary<string, int> Activations { get; } = new ConcurrentDictionary<string, int>();
+    public JsonNode Readings { get { return readings; } }
 
     public static void Main(string[] args)
     {
@@ -266,8 +267,8 @@ public sealed class StandInServer : IDisposable
         DateTime updated = DateTime.ParseExact((string)ch["updated"], "yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
         Print("air", "CH page mean24=" + ch["mean24"] + " updated=" + ch["updated"]);
         return "<html><head><meta charset=\"utf-8\"><title>北京PM2.5</title></head><body>\n<p><span>"
-            + updated.ToString("yyyy年MM月dd日HH时", CultureInfo.InvariantCulture) + "</span>发布</p>\n<p>24小时均值：  "
-            + ((int)ch["mean24"]).ToString("000") + "微克/立方米</p>\n</body></html>";
+            + updated.ToString("yyyy年MM月dd日HH时", CultureInfo.InvariantCulture) + "</span>发布</p>\n<p>" + (ch["mean24"] == null ? "暂无数据"
+            : "24小时均值：  " + ((int)ch["mean24"]).ToString("000") + "微克/立方米") + "</p>\n</body></html>";
     }
 
     async Task DailyPage(HttpContext ctx)

@@ -238,13 +238,14 @@ namespace PM
                 Dispatcher.BeginInvoke(() =>
                 {
                     // The label is seven characters long, so +9 starts reading two characters past
-                    // its end. A missing label gives -1 + 9 = 8 instead of an error.
+                    // its end. A missing label gives -1 + 9 = 8.
                     int six = datach.IndexOf("24小时均值：") + 9;
-                    string six4n = datach.Substring(six, 3);
-                    // Substring never returns null, so this branch is not taken. A page that is
-                    // too short throws instead, and that is caught below.
+                    string six4n = six < 9 || six + 3 > datach.Length ? null : datach.Substring(six, 3);
+                    // A page without the label, or too short after it, has no reading. This runs on
+                    // the UI thread, outside the try below, so it shows the catch's message itself.
                     if (six4n == null)
                     {
+                        MessageBox.Show("网速不给力哦!");
                         return;
                     }
                     else
