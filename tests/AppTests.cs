@@ -172,6 +172,15 @@ namespace Tests
         }
 
         [Fact]
+        public void GoWithBeijingShowsAOneDigitUsReading()
+        {
+            Serve(StandIn.Web.Readings["us"], "current", 7);
+            Go("BJChoice");
+            Assert.Equal("7", Text("USNumber"));
+            Assert.Equal(Advice[0], Text("USAdviseT"));
+        }
+
+        [Fact]
         public void GoWithBeijingAndNoGovernmentReadingSaysSo()
         {
             Serve(StandIn.Web.Readings["ch"], "mean24", null);

@@ -119,11 +119,11 @@ namespace PM
                     // IndexOf returns -1 when the marker is absent, which makes FirstSite 3 and
                     // reads from near the start of the page instead of failing.
                     FirstSite = data.IndexOf("<h1>") + 4;
-                    // Three characters cover a value of up to three digits. A two-digit value
-                    // arrives with its closing tag, e.g. "85<", and the Replace below turns it
-                    // into "85".
+                    // Three characters cover a value of up to three digits. A shorter value
+                    // arrives with its closing tag, e.g. "85<" or "7</", and the Split below keeps
+                    // what comes before the "<".
                     TempPmUs = data.Substring(FirstSite, 3);
-                    TempPmUs = TempPmUs.Replace("<", "");
+                    TempPmUs = TempPmUs.Split('<')[0];
                     if (TempPmUs == null)
                     {
                         return;
