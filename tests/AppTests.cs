@@ -191,6 +191,22 @@ namespace Tests
             Assert.Equal("", Text("CHNumber"));
         }
 
+        // One date more than the page's 30 slots; the labels stay those of the first 30.
+        [Theory]
+        [InlineData("BJChoice", "北京")]
+        [InlineData("SHChoice", "上海")]
+        [InlineData("GZChoice", "广州")]
+        public void ThirtyDayPageWithThirtyOneDatesShowsItsLabels(string choice, string city)
+        {
+            JsonObject days = StandIn.Web.Readings["daily"][city].DeepClone().AsObject();
+            days["2024-04-01"] = 70;
+            Serve(StandIn.Web.Readings["daily"], city, days);
+            Go(choice);
+            string[] dates = days.Select(d => d.Key).ToArray();
+            Assert.Equal(string.Join("         ", new[] { 28, 25, 20, 15, 10, 5, 0 }.Select(i => int.Parse(dates[i].Substring(8, 2)))), Text("chtime30"));
+            Assert.Equal(29, Dots("CanvasCH30"));
+        }
+
         [Fact]
         public void MailAndSmsCarryTheReadingAndItsBand()
         {

@@ -340,7 +340,7 @@ namespace PM
                     int time2 = 0;
                     int[] inttime = new int[30];
                     int i2 = 0;
-                    for (; mop.Success && i2 < 31; mop = mop.NextMatch(), i2++)
+                    for (; mop.Success && i2 < 30; mop = mop.NextMatch(), i2++)
                     {
                         // Characters 8 and 9 of "yyyy-MM-dd" are the day of the month, so only the
                         // day shows as a label.
@@ -1064,7 +1064,7 @@ namespace PM
                     int time2 = 0;
                     int[] inttime = new int[30];
                     int i2 = 0;
-                    for (; mop.Success && i2 < 31; mop = mop.NextMatch(), i2++)
+                    for (; mop.Success && i2 < 30; mop = mop.NextMatch(), i2++)
                     {
                         time2 = Convert.ToInt16(mop.ToString().Substring(8, 2));
                         inttime[i2] = time2;
@@ -1136,7 +1136,7 @@ namespace PM
                     int time2 = 0;
                     int[] inttime = new int[30];
                     int i2 = 0;
-                    for (; mop.Success && i2 < 31; mop = mop.NextMatch(), i2++)
+                    for (; mop.Success && i2 < 30; mop = mop.NextMatch(), i2++)
                     {
                         time2 = Convert.ToInt16(mop.ToString().Substring(8, 2));
                         inttime[i2] = time2;
