@@ -207,6 +207,20 @@ namespace Tests
             Assert.Equal(29, Dots("CanvasCH30"));
         }
 
+        // Thirteen yearly points, 2000 to 2012, each city's first value first and its last value last.
+        [Theory]
+        [InlineData("BJChoice", 14, 16)]
+        [InlineData("SHChoice", 33, 29)]
+        [InlineData("GZChoice", 47, 28)]
+        public void YearlyChartRunsFromTheFirstToTheLastYear(string choice, int first, int last)
+        {
+            Go(choice);
+            double[] tops = Get(p => ((Canvas)p.FindName("CanvasCH")).Children.OfType<Ellipse>().Select(e => (double)e.GetValue(Canvas.TopProperty)).ToArray());
+            Assert.Equal(13, tops.Length);
+            Assert.Equal(170 - 168 * first / 150, tops[0]);
+            Assert.Equal(170 - 168 * last / 150, tops[12]);
+        }
+
         [Fact]
         public void MailAndSmsCarryTheReadingAndItsBand()
         {

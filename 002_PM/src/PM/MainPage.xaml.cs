@@ -921,10 +921,8 @@ namespace PM
                 HttpWebRequest request4 = (HttpWebRequest)WebRequest.Create(new Uri("http://datacenter.mep.gov.cn/report/air_daily/report_30days_city.jsp?city=%B1%B1%BE%A9"));
                 request4.BeginGetResponse(new AsyncCallback(WebResponseCallbackCH2), request4);
                 // Thirteen yearly points, 34 px apart: the last is at 34*12+5 = 413, inside the
-                // 450-px axis. Slot 12 is never assigned and is drawn as 0.
+                // 450-px axis.
                 int[] ch24 = new int[13];
-                // Slot 0 is assigned again at the end of the list, and that later value is the one
-                // drawn.
                 ch24[0] = 14;
                 ch24[1] = 12;
                 ch24[2] = 22;
@@ -937,7 +935,7 @@ namespace PM
                 ch24[9] = 37;
                 ch24[10] = 53;
                 ch24[11] = 76;
-                ch24[0] = 16;
+                ch24[12] = 16;
                 // Seven labels for thirteen points, one label for every two points.
                 chtime24.Text = "2000   2002   2004   2006   2008   2010   2012";
                 for (int b13 = 0; b13 < 13; b13++)
@@ -971,7 +969,7 @@ namespace PM
                 sh24[9] = 106;
                 sh24[10] = 138;
                 sh24[11] = 133;
-                sh24[0] = 29;
+                sh24[12] = 29;
                 chtime24.Text = "2000   2002   2004   2006   2008   2010   2012";
                 for (int b13 = 0; b13 < 13; b13++)
                 {
@@ -1002,7 +1000,7 @@ namespace PM
                 gz24[9] = 126;
                 gz24[10] = 112;
                 gz24[11] = 124;
-                gz24[0] = 28;
+                gz24[12] = 28;
                 chtime24.Text = "2000   2002   2004   2006   2008   2010   2012";
                 for (int b13 = 0; b13 < 13; b13++)
                 {
