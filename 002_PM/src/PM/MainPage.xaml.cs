@@ -234,6 +234,7 @@ namespace PM
                 StreamReader sr = new StreamReader(webresponse.GetResponseStream());
                 //读取返回响应流，输出信息字符串。
                 string datach = sr.ReadToEnd();
+                sr.Close();
                 datach = datach.Substring(0, datach.Length);
                 Dispatcher.BeginInvoke(() =>
                 {
@@ -309,6 +310,7 @@ namespace PM
                 StreamReader sr = new StreamReader(webresponse.GetResponseStream());
                 //读取返回响应流，输出信息字符串。
                 string datach2 = sr.ReadToEnd();
+                sr.Close();
                 datach2 = datach2.Substring(0, datach2.Length);
                 Dispatcher.BeginInvoke(() =>
                 {
@@ -1029,6 +1031,7 @@ namespace PM
                 StreamReader sr = new StreamReader(webresponse.GetResponseStream());
                 //读取返回响应流，输出信息字符串。
                 string datach2 = sr.ReadToEnd();
+                sr.Close();
                 datach2 = datach2.Substring(0, datach2.Length);
                 Dispatcher.BeginInvoke(() =>
                 {
@@ -1102,6 +1105,7 @@ namespace PM
                 StreamReader sr = new StreamReader(webresponse.GetResponseStream());
                 //读取返回响应流，输出信息字符串。
                 string datach2 = sr.ReadToEnd();
+                sr.Close();
                 datach2 = datach2.Substring(0, datach2.Length);
                 Dispatcher.BeginInvoke(() =>
                 {
