@@ -181,14 +181,15 @@ namespace Tests
         }
 
         [Fact]
-        public void GoWithBeijingAndNoGovernmentReadingSaysSo()
+        public void GoWithBeijingAndNoGovernmentReadingLeavesItsNumberEmpty()
         {
             Serve(StandIn.Web.Readings["ch"], "mean24", null);
             Check("BJChoice");
             Tap("GoBtn");
-            Saw("[messagebox] 网速不给力哦! -> OK");
-            StandIn.WaitFor(() => Text("chtime30") != "" && Get(p => p.ApplicationBar.IsVisible));
+            StandIn.WaitFor(() => Text("USNumber") != "" && Text("chtime30") != "" && Get(p => p.ApplicationBar.IsVisible));
+            System.Threading.Thread.Sleep(500);
             Assert.Equal("", Text("CHNumber"));
+            Assert.False(PhoneHost.HasExited);
         }
 
         // One date more than the page's 30 slots; the labels stay those of the first 30.

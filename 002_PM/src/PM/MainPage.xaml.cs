@@ -242,11 +242,9 @@ namespace PM
                     // its end. A missing label gives -1 + 9 = 8.
                     int six = datach.IndexOf("24小时均值：") + 9;
                     string six4n = six < 9 || six + 3 > datach.Length ? null : datach.Substring(six, 3);
-                    // A page without the label, or too short after it, has no reading. This runs on
-                    // the UI thread, outside the try below, so it shows the catch's message itself.
+                    // A page without the label, or too short after it, has no reading.
                     if (six4n == null)
                     {
-                        MessageBox.Show("网速不给力哦!");
                         return;
                     }
                     else
