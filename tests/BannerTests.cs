@@ -157,7 +157,6 @@ namespace Tests
         public void BannerAdClickOpensItsLandingPage()
         {
             var ad = (Display_Image)Show(Load(() => new AdBanner()), 1);
-            ServerJobsTests.NextSecond();
             PhoneHost.Invoke(() =>
             {
                 ad.mask.LayoutRoot.Children.OfType<Button>().First().RaiseClick();

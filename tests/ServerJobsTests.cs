@@ -73,9 +73,6 @@ namespace Tests
             return Assert.IsType<T>(e);
         }
 
-        // InnerBrowser.Dict is keyed by the time to the second: wait for a second no page has used yet.
-        internal static void NextSecond() => StandIn.WaitFor(() => !PhoneHost.Invoke(() => InnerBrowser.Dict.ContainsKey(DateTime.Now.ToString())));
-
         // Waits for a new InnerBrowser in the root frame, checks its kind and that its WebBrowser shows its Dict entry; returns the entry.
         string Shown(string kind)
         {
@@ -195,7 +192,6 @@ namespace Tests
         [Fact]
         public void ShowOffersOpensTheOfferWallWithATokenTheServerAccepts()
         {
-            NextSecond();
             PhoneHost.Invoke(offers.ShowOffers);
             string url = Shown(InnerBrowser.KIND_WEB_URL);
             Assert.StartsWith(ShowWebOfferViewTask.URL_WEB_OFFER_VIEW + "?", url);
@@ -208,7 +204,6 @@ namespace Tests
         [Fact]
         public void ShowFeedbackOpensTheFeedbackPage()
         {
-            NextSecond();
             PhoneHost.Invoke(offers.ShowFeedback);
             string url = Shown(InnerBrowser.KIND_WEB_URL);
             Assert.StartsWith(ShowFeedbackTask.URL_FEEDBACK + "?", url);
@@ -229,7 +224,6 @@ namespace Tests
         [InlineData("http://click.adwall.example/c/none", null, null)]
         public void BannerClickFollowsTheClickEffect(string clickEffect, string kind, string expected)
         {
-            NextSecond();
             PhoneHost.Invoke(() => new RedirectHandler { MelnolioUrl = clickEffect }.BeginRedirectAsync());
             if (kind == "launcher")
             {
@@ -306,12 +300,10 @@ namespace Tests
         [Fact]
         public void InnerBrowserHandsMcpaNotificationsToTheDownloadPage()
         {
-            NextSecond();
             PhoneHost.Invoke(() => new RedirectHandler { MelnolioUrl = "http://click.adwall.example/c/a2" }.BeginRedirectAsync());
             Assert.Contains("href=\"mcpa://news2024\"", Shown(InnerBrowser.KIND_HTML_CONTENT));
             StandIn.WaitFor(() => PhoneHost.Invoke(() => page.WebBrowser.LastScript ?? "").Contains("window.external.notify"));
 
-            NextSecond();
             PhoneHost.Invoke(() => page.WebBrowser.RaiseScriptNotify("mcpa://news2024"));
             Assert.Equal((string)Data["cpa"]["news2024"], Shown(InnerBrowser.KIND_WEB_URL));
         }
