@@ -89,14 +89,18 @@ namespace Melnolio.Credit.Common
                             // The entry is gone when the app comes back from being tombstoned.
                             String htmlContent;
                             if (Dict.TryGetValue(dt, out htmlContent))
+                            {
                                 WebBrowser.NavigateToString(htmlContent);
+                            }
                         }
                         break;
                     case "webUrl":
                         {
                             String url;
                             if (!Dict.TryGetValue(dt, out url))
+                            {
                                 break;
+                            }
 
                             Uri uri = new Uri(url, UriKind.RelativeOrAbsolute);
                             WebBrowser.Navigate(uri);

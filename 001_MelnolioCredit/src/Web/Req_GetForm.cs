@@ -76,10 +76,8 @@ namespace Melnolio.Credit.Web
             List<FormItem> adList = new List<FormItem>();
             
             // A reply without an ad list array keeps no ad.
-            JsonValue adValue;
-            jsonObject.TryGetValue("adList", out adValue);
-            JsonArray adArray = adValue as JsonArray;
-            foreach (JsonObject item in adArray ?? new JsonArray())
+            JsonArray adArray = (jsonObject.ContainsKey("adList") ? jsonObject["adList"] as JsonArray : null) ?? new JsonArray();
+            foreach (JsonObject item in adArray)
             {
                 FormItem formItem = new FormItemFactory().Create(item);
                 // Every ad gets the pixel size that was requested, whatever size the server item
