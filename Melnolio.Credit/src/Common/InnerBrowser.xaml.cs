@@ -13,8 +13,8 @@ namespace Melnolio.Credit.Common
     public partial class InnerBrowser : PhoneApplicationPage
     {
 
-        public static readonly String KIND_HTML_CONTENT = "htmlContent";
-        public static readonly String KIND_WEB_URL = "webUrl";
+        public const String KIND_HTML_CONTENT = "htmlContent";
+        public const String KIND_WEB_URL = "webUrl";
 
         public static readonly Dictionary<String, String> Dict = new Dictionary<string, string>();
 
@@ -84,7 +84,7 @@ namespace Melnolio.Credit.Common
             {
                 switch (kd)
                 {
-                    case "htmlContent":
+                    case KIND_HTML_CONTENT:
                         {
                             // The entry is gone when the app comes back from being tombstoned.
                             String htmlContent;
@@ -94,7 +94,7 @@ namespace Melnolio.Credit.Common
                             }
                         }
                         break;
-                    case "webUrl":
+                    case KIND_WEB_URL:
                         {
                             String url;
                             if (!Dict.TryGetValue(dt, out url))
@@ -129,7 +129,7 @@ namespace Melnolio.Credit.Common
                 String scheme = parts[0];
                 String downAppIdEncode = parts[1];
 
-                if (scheme.Equals("mcpa"))
+                if (scheme.Equals(RedirectHandler.SCHEME_CPA))
                 {
 
                     ShowMcpaTask task = new ShowMcpaTask();

@@ -21,7 +21,7 @@ namespace Melnolio.Credit.Common
         /// </summary>
         public static MelnolioDataContext Create()
         {
-            MelnolioDataContext db = new MelnolioDataContext("Data Source=isostore:/Melnolio.sdf");
+            MelnolioDataContext db = new MelnolioDataContext(MelnolioConfig.DB_CONNECTION);
             if (!db.DatabaseExists())
             {
                 db.CreateDatabase();

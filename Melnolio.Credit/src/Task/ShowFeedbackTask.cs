@@ -22,9 +22,9 @@ namespace Melnolio.Credit.Task
 
             // The timestamp in ticks keys the URL in InnerBrowser.Dict, so two calls within the same
             // second get keys of their own.
-            string kind = DateTime.Now.Ticks.ToString();
-            InnerBrowser.Dict.Add(kind, url);
-            Uri innerBrowserUri = new Uri("/Melnolio.Credit;component/Common/InnerBrowser.xaml?kind=webUrl&dateTime=" + kind, UriKind.RelativeOrAbsolute);
+            string key = DateTime.Now.Ticks.ToString();
+            InnerBrowser.Dict.Add(key, url);
+            Uri innerBrowserUri = new Uri("/Melnolio.Credit;component/Common/InnerBrowser.xaml?kind=" + InnerBrowser.KIND_WEB_URL + "&dateTime=" + key, UriKind.RelativeOrAbsolute);
 
             // Navigation must run on the UI thread, since Execute may be called from a worker
             // thread.

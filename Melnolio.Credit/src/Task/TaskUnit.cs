@@ -57,7 +57,7 @@ namespace Melnolio.Credit.Task
         {
             // Same isolated-storage file as MelnolioDataContext.Create, so both paths open one
             // database.
-            using (MelnolioDataContext context = new MelnolioDataContext("Data Source=isostore:/Melnolio.sdf"))
+            using (MelnolioDataContext context = new MelnolioDataContext(MelnolioConfig.DB_CONNECTION))
             {
                 if (!context.DatabaseExists())
                 {
@@ -82,13 +82,13 @@ namespace Melnolio.Credit.Task
             Web.MelnolioProtocolRequestFactory melnolioRequestFactory = new Web.MelnolioProtocolRequestFactory();
             // Registering "http" routes ordinary web requests in this process through the same
             // factory as the custom prefixes.
-            System.Net.WebRequest.RegisterPrefix("http", melnolioRequestFactory);
-            System.Net.WebRequest.RegisterPrefix("mcpa", melnolioRequestFactory);
-            System.Net.WebRequest.RegisterPrefix("mms", melnolioRequestFactory);
-            System.Net.WebRequest.RegisterPrefix("mopen", melnolioRequestFactory);
-            System.Net.WebRequest.RegisterPrefix("mssms", melnolioRequestFactory);
-            System.Net.WebRequest.RegisterPrefix("msms", melnolioRequestFactory);
-            System.Net.WebRequest.RegisterPrefix("mtel", melnolioRequestFactory);
+            System.Net.WebRequest.RegisterPrefix(Web.MelnolioProtocol.SCHEME_HTTP, melnolioRequestFactory);
+            System.Net.WebRequest.RegisterPrefix(Web.MelnolioProtocol.SCHEME_CPA, melnolioRequestFactory);
+            System.Net.WebRequest.RegisterPrefix(Web.MelnolioProtocol.SCHEME_MMS, melnolioRequestFactory);
+            System.Net.WebRequest.RegisterPrefix(Web.MelnolioProtocol.SCHEME_OPEN, melnolioRequestFactory);
+            System.Net.WebRequest.RegisterPrefix(Web.MelnolioProtocol.SCHEME_SAVE_SMS, melnolioRequestFactory);
+            System.Net.WebRequest.RegisterPrefix(Web.MelnolioProtocol.SCHEME_SMS, melnolioRequestFactory);
+            System.Net.WebRequest.RegisterPrefix(Web.MelnolioProtocol.SCHEME_TEL, melnolioRequestFactory);
 
             Logger.WriteLine("xdssds");
         }

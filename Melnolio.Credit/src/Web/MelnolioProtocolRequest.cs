@@ -23,7 +23,7 @@ namespace Melnolio.Credit.Web
 
         public override IAsyncResult BeginGetResponse(AsyncCallback callback, object state)
         {
-            if (_requestUri.Scheme.Equals("http"))
+            if (_requestUri.Scheme.Equals(MelnolioProtocol.SCHEME_HTTP))
             {
                 return base.BeginGetResponse(callback, state);
             }
@@ -38,7 +38,7 @@ namespace Melnolio.Credit.Web
 
         public override WebResponse EndGetResponse(IAsyncResult asyncResult)
         {
-            if (_requestUri.Scheme.Equals("http"))
+            if (_requestUri.Scheme.Equals(MelnolioProtocol.SCHEME_HTTP))
             {
                 return base.EndGetResponse(asyncResult);
             }
