@@ -154,8 +154,6 @@ namespace Melnolio.Credit.Banner
                     //移除当前的
                     if (LayoutRoot.Children.Contains(curContent))
                     {
-                        IsolatedStorageSettings adSettings = IsolatedStorageSettings.ApplicationSettings;
-
                         LayoutRoot.Children.Remove(curContent);
                         preContent = curContent;
 

@@ -23,7 +23,6 @@ namespace Melnolio.Credit.Common
 
         void webClient_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
         {
-            WebClient client = sender as WebClient;
             // Result is read only when the download succeeded, since it rethrows the request's error
             // otherwise; the stream is not used.
             if (e.Error == null)

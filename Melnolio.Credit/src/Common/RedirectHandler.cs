@@ -46,12 +46,10 @@ namespace Melnolio.Credit.Common
             }
 
             String scheme = parts[0];
-            String content = parts[1];
 
 
             //首先判断当前是否为Http，如果为http，则走正常流程
-            String result = scheme;
-            switch (result)
+            switch (scheme)
             {
                 case SCHEME_HTTP:　　
                     {
@@ -85,14 +83,14 @@ namespace Melnolio.Credit.Common
         {
             if (uri != null)
             {
-                HttpWebRequest req = (HttpWebRequest)HttpWebRequest.CreateHttp(uri);
+                HttpWebRequest req = HttpWebRequest.CreateHttp(uri);
 
                 req.AllowAutoRedirect = false; //必须设置手动Redirect , 方便捕获Location
 
                 RequestState reqState = new RequestState();
                 reqState.request = req;
 
-                var result = req.BeginGetResponse(new AsyncCallback(EndRequestAsync), reqState);
+                req.BeginGetResponse(new AsyncCallback(EndRequestAsync), reqState);
             }
         }
 
@@ -123,7 +121,7 @@ namespace Melnolio.Credit.Common
                         reqState.streamResponse = responseStream;
 
                          //  Begin the Reading of the contents of the HTML page.
-                         IAsyncResult asynchronousInputRead = responseStream.BeginRead(reqState.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), reqState);
+                         responseStream.BeginRead(reqState.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), reqState);
                     }
                     else
                     {
@@ -133,8 +131,7 @@ namespace Melnolio.Credit.Common
 
                         String scheme = locationUri.Scheme;
                         //首先判断当前是否为Http，如果为http，则走正常流程
-                        String method = scheme;
-                        switch (method)
+                        switch (scheme)
                         {
                             case SCHEME_HTTP:
                                 {
@@ -170,7 +167,7 @@ namespace Melnolio.Credit.Common
                     reqState.streamResponse = responseStream;
 
                     //  Begin the Reading of the contents of the HTML page.
-                    IAsyncResult asynchronousInputRead = responseStream.BeginRead(reqState.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), reqState);
+                    responseStream.BeginRead(reqState.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), reqState);
                 }
 
             }
@@ -201,7 +198,7 @@ namespace Melnolio.Credit.Common
                     char[] chars = new char[myRequestState.decoder.GetCharCount(myRequestState.BufferRead, 0, read)];
                     myRequestState.decoder.GetChars(myRequestState.BufferRead, 0, read, chars, 0);
                     myRequestState.requestData.Append(chars);
-                    IAsyncResult asynchronousResult = responseStream.BeginRead(myRequestState.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), myRequestState);
+                    responseStream.BeginRead(myRequestState.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), myRequestState);
                     return;
                 }
                 else

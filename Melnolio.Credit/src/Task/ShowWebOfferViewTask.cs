@@ -33,7 +33,7 @@ namespace Melnolio.Credit.Task
             // The key is the current time in ticks, which InnerBrowser uses to look up the URL, so
             // two calls within the same second get keys of their own.
             InnerBrowser.Dict.Add(key, url);
-            Uri innerBrowserUri = new Uri("/Melnolio.Credit;component/Common/InnerBrowser.xaml?kind=webUrl"
+            Uri innerBrowserUri = new Uri("/Melnolio.Credit;component/Common/InnerBrowser.xaml?kind=" + InnerBrowser.KIND_WEB_URL
                                               + "&dateTime=" + key,
                                               UriKind.RelativeOrAbsolute);
             // Navigation runs on the UI thread because Execute may be called from another thread.
@@ -46,15 +46,12 @@ namespace Melnolio.Credit.Task
 
         private string GetToken()
         {
-            string token = "";
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             parameters.Add("sysVer", MelnolioConfig.SysVer);
 
             TokenProxy tokenService = new TokenProxy();
             // The token is requested as the QueryAppList kind, with sysVer as its only parameter.
-            token = tokenService.GetToken(TokenKind.QueryAppList, parameters);
-
-            return token;
+            return tokenService.GetToken(TokenKind.QueryAppList, parameters);
         }
 
 

@@ -95,11 +95,9 @@ namespace Melnolio.Credit.Web
         public string GetToken()
         {
             // Signed over sysVer only; a null token is left out of the query by QueryParams.Add.
-            string token = null;
             Dictionary<string,object> paramDict = new Dictionary<string,object>();
             paramDict.Add("sysVer", MelnolioConfig.SysVer);
-            token = new TokenProxy().GetToken(TokenKind.Active, paramDict);
-            return token;
+            return new TokenProxy().GetToken(TokenKind.Active, paramDict);
         }
         #endregion
 

@@ -85,12 +85,10 @@ namespace Melnolio.Credit.Web
 
         private string GetToken()
         {
-            string token = "";
             Dictionary<string, object> paramDict = new Dictionary<string, object>();
             // Stored boxed as int, because GetToken_AddScore unboxes it with an int cast.
             paramDict.Add("points", this.ChangeValue);
-            token = new TokenProxy().GetToken(TokenKind.AddScore, paramDict);
-            return token;
+            return new TokenProxy().GetToken(TokenKind.AddScore, paramDict);
         }
     }
 }

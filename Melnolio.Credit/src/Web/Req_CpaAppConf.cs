@@ -40,7 +40,6 @@ namespace Melnolio.Credit.Web
             // On network errors neither Succeed nor Failed is raised.
             if (e.Error != null) return;
             String readerString = e.Result;
-            MemoryStream s = new MemoryStream(Encoding.UTF8.GetBytes(readerString));
 
             /////////////////////////JSon 解析////////////////////
             JsonObject appIdJsonObject = JsonValue.Parse(readerString) as JsonObject;

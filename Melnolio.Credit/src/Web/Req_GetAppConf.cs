@@ -82,18 +82,14 @@ namespace Melnolio.Credit.Web
             if (QueryParaments != null)
             {
                 QueryParaments.Add("token", GetToken());
-                Uri uri = new Uri(URL_GET_APP_CONF + "." + QueryParaments.ToQueryString());
-                // The parameters go as a JSON body to the bare address; the query-string Uri built
-                // above is not used.
+                // The parameters go as a JSON body to the bare address.
                 webClient.UploadStringAsync(new Uri(URL_GET_APP_CONF), QueryParaments.ToJSON().ToString());
             }
         }
 
         private string GetToken()
         {
-            TokenProxy tokenProxy = new TokenProxy();
-            string token = tokenProxy.GetToken(TokenKind.GetAppConfig,null);
-            return token;
+            return new TokenProxy().GetToken(TokenKind.GetAppConfig, null);
         }
     }
 }

@@ -68,7 +68,6 @@ namespace Melnolio.Credit.Web
                 return;
             }
             string str = e.Result;
-            MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(str));//创建内存流对象
             // A top-level JSON value that is not an object gives null here.
             JsonObject jsonObject = JsonValue.Parse(str) as JsonObject;
             //  解析JsonOptCode
@@ -143,15 +142,13 @@ namespace Melnolio.Credit.Web
 
         private string GetToken()
         {
-            string token = null;
             // The dictionary holds four entries; 3 is only its starting capacity.
             Dictionary<string, object> paraDic = new Dictionary<string, object>(3);
             paraDic.Add("model", MelnolioConfig.Model);
             paraDic.Add("adcount", AdCount);
             paraDic.Add("width", adWidth);
             paraDic.Add("height", adHeight);
-            token = new Common.TokenProxy().GetToken(TokenKind.GetForms, paraDic);
-            return token;
+            return new Common.TokenProxy().GetToken(TokenKind.GetForms, paraDic);
         }
     }
 }

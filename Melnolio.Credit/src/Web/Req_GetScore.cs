@@ -72,9 +72,7 @@ namespace Melnolio.Credit.Web
         private string GetToken()
         {
             // The score token is requested with no extra parameters.
-            string token = new TokenProxy().GetToken(TokenKind.GetQueryScore, null);
-            
-            return token;
+            return new TokenProxy().GetToken(TokenKind.GetQueryScore, null);
         }
     }
 }

@@ -77,11 +77,9 @@ namespace Melnolio.Credit.Web
         /// </summary>
         public string GetToken()
         {
-            string generatedToken = null;
             Dictionary<string, object> dict = new Dictionary<string, object>();
             dict.Add("model", MelnolioConfig.Model);
-            generatedToken = new TokenProxy().GetToken(TokenKind.ReportShowBanner, dict);
-            return generatedToken;
+            return new TokenProxy().GetToken(TokenKind.ReportShowBanner, dict);
         }
     }
 }
