@@ -112,7 +112,6 @@ namespace PM
                 string data = sr.ReadToEnd();
                 //关闭读取响应流
                 sr.Close();
-                data = data.Substring(0, data.Length);
                 //重要，跨域访问操作UI线程
                 Dispatcher.BeginInvoke(() =>
                 {
@@ -139,8 +138,8 @@ namespace PM
                     // time text. The same value becomes the tile's BackTitle in flashTwo_Loaded,
                     // so it must be set before that call.
                     FirstSite = data.IndexOf("Last:") + 5;
-                    TempValue = data.Substring(FirstSite, 17);
-                    USUpdateT.Text = "更新时间：" + TempValue;
+                    USUpdateTime = data.Substring(FirstSite, 17);
+                    USUpdateT.Text = "更新时间：" + USUpdateTime;
                     flashTwo_Loaded(TempPmUs);
                     //------24小时均值折线
                     string s = "\\>\\d{2}\\<";
@@ -235,15 +234,14 @@ namespace PM
                 //读取返回响应流，输出信息字符串。
                 string datach = sr.ReadToEnd();
                 sr.Close();
-                datach = datach.Substring(0, datach.Length);
                 Dispatcher.BeginInvoke(() =>
                 {
                     // The label is seven characters long, so +9 starts reading two characters past
                     // its end. A missing label gives -1 + 9 = 8.
-                    int six = datach.IndexOf("24小时均值：") + 9;
-                    string six4n = six < 9 || six + 3 > datach.Length ? null : datach.Substring(six, 3);
+                    int site = datach.IndexOf("24小时均值：") + 9;
+                    string reading = site < 9 || site + 3 > datach.Length ? null : datach.Substring(site, 3);
                     // A page without the label, or too short after it, has no reading.
-                    if (six4n == null)
+                    if (reading == null)
                     {
                         return;
                     }
@@ -253,34 +251,34 @@ namespace PM
                         PROGRACH.Visibility = Visibility.Collapsed;
                         // Strips leading zeros from the three characters: "085" becomes "85",
                         // "008" becomes "8", "000" becomes "0".
-                        if (six4n.Substring(0, 1) == "0" && six4n.Substring(1, 1) != "0")
+                        if (reading.Substring(0, 1) == "0" && reading.Substring(1, 1) != "0")
                         {
-                            CHNumber.Text = six4n.Substring(1, 2);
+                            CHNumber.Text = reading.Substring(1, 2);
                         }
-                        else if (six4n.Substring(0, 2) == "00" && six4n.Substring(2, 1) != "0")
+                        else if (reading.Substring(0, 2) == "00" && reading.Substring(2, 1) != "0")
                         {
-                            CHNumber.Text = six4n.Substring(2, 1);
+                            CHNumber.Text = reading.Substring(2, 1);
                         }
-                        else if (six4n.Substring(0, 1) != "0")
+                        else if (reading.Substring(0, 1) != "0")
                         {
-                            CHNumber.Text = six4n;
+                            CHNumber.Text = reading;
                         }
                         else
                         {
-                            CHNumber.Text = six4n.Substring(2, 1);
+                            CHNumber.Text = reading.Substring(2, 1);
                         }
                     }
                     //截取更新时间
-                    six = datach.IndexOf("<span>") + 14;
-                    string times = datach.Substring(six, 5);
+                    site = datach.IndexOf("<span>") + 14;
+                    string times = datach.Substring(site, 5);
                     DateTime dtNow = DateTime.Now;
-                    string ddd = dtNow.ToString("yyyy-MM-");
+                    string yearMonth = dtNow.ToString("yyyy-MM-");
                     // Year and month come from the phone clock, not from the page, so the shown
                     // date can be off around a month change.
-                    CHUpdateT.Text = "更新时间 : " + ddd + times.Substring(0, 2) + " " + times.Substring(3, 2) + ":00";
+                    CHUpdateT.Text = "更新时间 : " + yearMonth + times.Substring(0, 2) + " " + times.Substring(3, 2) + ":00";
                     // This is the untrimmed three-character text, e.g. "085". Convert.ToInt16
                     // still reads it as 85.
-                    flashThree_Loaded(six4n);
+                    flashThree_Loaded(reading);
                 });
             }
             catch
@@ -309,47 +307,46 @@ namespace PM
                 //读取返回响应流，输出信息字符串。
                 string datach2 = sr.ReadToEnd();
                 sr.Close();
-                datach2 = datach2.Substring(0, datach2.Length);
                 Dispatcher.BeginInvoke(() =>
                 {
                     //读出AQI的值
-                    string nop = "\\s{2}\\d{1,3}";
-                    Regex rop = new Regex(nop, RegexOptions.IgnoreCase);
-                    Match mop = rop.Match(datach2);
+                    string pattern = "\\s{2}\\d{1,3}";
+                    Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
+                    Match match = regex.Match(datach2);
                     int AQI = 0;
-                    int[] iop = new int[29];
-                    int nop2 = 0;
-                    int nop3 = 0;
-                    for (; mop.Success && nop2 < 29; mop = mop.NextMatch(), nop2++)
+                    int[] aqiValues = new int[29];
+                    int aqiCount = 0;
+                    int segment = 0;
+                    for (; match.Success && aqiCount < 29; match = match.NextMatch(), aqiCount++)
                     {
-                        AQI = Convert.ToInt16(mop.ToString());
-                        iop[nop2] = AQI;
+                        AQI = Convert.ToInt16(match.ToString());
+                        aqiValues[aqiCount] = AQI;
                         // Dots are 14 px apart: the 29th is at 14*28+5 = 397. The +5 moves the
                         // dot's top edge, while DrawLineDownCH30 adds the same 5 px by using 165
                         // as its base instead of 160.
-                        DrawEllipseCH30(14 * nop2 + 5, AQI + 5);
+                        DrawEllipseCH30(14 * aqiCount + 5, AQI + 5);
                     }
-                    for (; nop3 < nop2 - 1; nop3++)
+                    for (; segment < aqiCount - 1; segment++)
                     {
-                        DrawLineDownCH30(14 * nop3 + 8, iop[nop3], 14 * (nop3 + 1) + 8, iop[nop3 + 1]);
+                        DrawLineDownCH30(14 * segment + 8, aqiValues[segment], 14 * (segment + 1) + 8, aqiValues[segment + 1]);
                     }
                     //读出横坐标时间数据
-                    nop = "\\d{4}\\-\\d{2}\\-\\d{2}\\s{2}";
-                    rop = new Regex(nop, RegexOptions.IgnoreCase);
-                    mop = rop.Match(datach2);
-                    int time2 = 0;
-                    int[] inttime = new int[30];
-                    int i2 = 0;
-                    for (; mop.Success && i2 < 30; mop = mop.NextMatch(), i2++)
+                    pattern = "\\d{4}\\-\\d{2}\\-\\d{2}\\s{2}";
+                    regex = new Regex(pattern, RegexOptions.IgnoreCase);
+                    match = regex.Match(datach2);
+                    int day = 0;
+                    int[] days = new int[30];
+                    int dayCount = 0;
+                    for (; match.Success && dayCount < 30; match = match.NextMatch(), dayCount++)
                     {
                         // Characters 8 and 9 of "yyyy-MM-dd" are the day of the month, so only the
                         // day shows as a label.
-                        time2 = Convert.ToInt16(mop.ToString().Substring(8, 2));
-                        inttime[i2] = time2;
+                        day = Convert.ToInt16(match.ToString().Substring(8, 2));
+                        days[dayCount] = day;
                     }
                     // Seven labels, about every fifth day, spaced with runs of blanks to line up
                     // under the dots. Slots that no date filled print as 0.
-                    chtime30.Text = inttime[28].ToString() + "         " + inttime[25].ToString() + "         " + inttime[20].ToString() + "         " + inttime[15].ToString() + "         " + inttime[10].ToString() + "         " + inttime[5].ToString() + "         " + inttime[0].ToString();
+                    chtime30.Text = days[28].ToString() + "         " + days[25].ToString() + "         " + days[20].ToString() + "         " + days[15].ToString() + "         " + days[10].ToString() + "         " + days[5].ToString() + "         " + days[0].ToString();
                 });
             }
             catch
@@ -367,7 +364,7 @@ namespace PM
         /// and SMS stay silent until a US reading has been parsed.
         /// </summary>
         int FirstSite, USPMValue, CHPMValue;
-        string TempValue,TempPmUs;
+        string USUpdateTime,TempPmUs;
 
         //***********切换图片
         public void flashTwo_Loaded(string TempNumber)
@@ -389,7 +386,7 @@ namespace PM
                     Title = "城市空气质量",
                     BackContent = TempNumber + "\r\n空气质量\n很好",
                     BackBackgroundImage = new Uri("/DgreeImg/img1.jpg", UriKind.Relative),
-                    BackTitle = TempValue
+                    BackTitle = USUpdateTime
                 };
                 shellTile1.Update(tileData1);
             }
@@ -404,7 +401,7 @@ namespace PM
                     Title = "城市空气质量",
                     BackContent = TempNumber + "\r\n空气质量\n良好",
                     BackBackgroundImage = new Uri("/DgreeImg/img2.jpg", UriKind.Relative),
-                    BackTitle = TempValue
+                    BackTitle = USUpdateTime
                 };
                 shellTile2.Update(tileData2);
             }
@@ -419,7 +416,7 @@ namespace PM
                     Title = "城市空气质量",
                     BackContent = TempNumber + "\r\n空气质量\n一般",
                     BackBackgroundImage = new Uri("/DgreeImg/img3.jpg", UriKind.Relative),
-                    BackTitle = TempValue
+                    BackTitle = USUpdateTime
                 };
                 shellTile3.Update(tileData3);
             }
@@ -434,7 +431,7 @@ namespace PM
                     Title = "城市空气质量",
                     BackContent = TempNumber + "\r\n不适宜在外\n时间过长",
                     BackBackgroundImage = new Uri("/DgreeImg/img4.jpg", UriKind.Relative),
-                    BackTitle = TempValue
+                    BackTitle = USUpdateTime
                 };
                 shellTile4.Update(tileData4);
             }
@@ -449,7 +446,7 @@ namespace PM
                     Title = "城市空气质量",
                     BackContent = TempNumber + "\r\n建议不要\n外出活动",
                     BackBackgroundImage = new Uri("/DgreeImg/img5.jpg", UriKind.Relative),
-                    BackTitle = TempValue
+                    BackTitle = USUpdateTime
                 };
                 shellTile5.Update(tileData5);
             }
@@ -464,7 +461,7 @@ namespace PM
                     Title = "城市空气质量",
                     BackContent = TempNumber + "\r\n请带上\n口罩",
                     BackBackgroundImage = new Uri("/DgreeImg/img6.jpg", UriKind.Relative),
-                    BackTitle = TempValue
+                    BackTitle = USUpdateTime
                 };
                 shellTile6.Update(tileData6);
             }            
@@ -779,10 +776,10 @@ namespace PM
                     this.oauthControl.Visibility = Visibility.Collapsed;
                     this.NavigationService.Navigate(new Uri("/MainPage.xaml", UriKind.RelativeOrAbsolute));
                     //登录成功后转到发送微博界面
-                    SdkSend sss = new SdkSend();
-                    sss.AccessToken = App.AccessToken;
-                    sss.Completed += SendCompleted;
-                    sss.Show();
+                    SdkSend sdkSend = new SdkSend();
+                    sdkSend.AccessToken = App.AccessToken;
+                    sdkSend.Completed += SendCompleted;
+                    sdkSend.Show();
                 });
             }
             else if (errCode == SdkErrCode.LoginFailure)
@@ -918,8 +915,8 @@ namespace PM
                 HttpWebRequest requestCH = (HttpWebRequest)WebRequest.Create(new Uri("http://wap.mybj.gov.cn/wap/Pm25Action/pm25Show.action?"));
                 requestCH.BeginGetResponse(new AsyncCallback(WebResponseCallbackCH), requestCH);
 
-                HttpWebRequest request4 = (HttpWebRequest)WebRequest.Create(new Uri("http://datacenter.mep.gov.cn/report/air_daily/report_30days_city.jsp?city=%B1%B1%BE%A9"));
-                request4.BeginGetResponse(new AsyncCallback(WebResponseCallbackCH2), request4);
+                HttpWebRequest request30 = (HttpWebRequest)WebRequest.Create(new Uri("http://datacenter.mep.gov.cn/report/air_daily/report_30days_city.jsp?city=%B1%B1%BE%A9"));
+                request30.BeginGetResponse(new AsyncCallback(WebResponseCallbackCH2), request30);
                 // Thirteen yearly points, 34 px apart: the last is at 34*12+5 = 413, inside the
                 // 450-px axis.
                 int[] ch24 = new int[13];
@@ -1030,43 +1027,42 @@ namespace PM
                 //读取返回响应流，输出信息字符串。
                 string datach2 = sr.ReadToEnd();
                 sr.Close();
-                datach2 = datach2.Substring(0, datach2.Length);
                 Dispatcher.BeginInvoke(() =>
                 {
                     //读出AQI的值
-                    string nop = "\\s{2}\\d{1,3}";
-                    Regex rop = new Regex(nop, RegexOptions.IgnoreCase);
-                    Match mop = rop.Match(datach2);
+                    string pattern = "\\s{2}\\d{1,3}";
+                    Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
+                    Match match = regex.Match(datach2);
                     int AQI = 0;
-                    int[] iop = new int[29];
-                    int nop2 = 0;
-                    int nop3 = 0;
-                    for (; mop.Success && nop2 < 29; mop = mop.NextMatch(), nop2++)
+                    int[] aqiValues = new int[29];
+                    int aqiCount = 0;
+                    int segment = 0;
+                    for (; match.Success && aqiCount < 29; match = match.NextMatch(), aqiCount++)
                     {
-                        AQI = Convert.ToInt16(mop.ToString());
-                        iop[nop2] = AQI;
-                        DrawEllipseCH30(14 * nop2 + 5, AQI + 5);
+                        AQI = Convert.ToInt16(match.ToString());
+                        aqiValues[aqiCount] = AQI;
+                        DrawEllipseCH30(14 * aqiCount + 5, AQI + 5);
                     }
-                    // iop[0] is 0 when nothing matched, which shows the "很好" band.
-                    flashThree_Loaded(iop[0].ToString());
-                    CHNumber.Text = iop[0].ToString();
+                    // aqiValues[0] is 0 when nothing matched, which shows the "很好" band.
+                    flashThree_Loaded(aqiValues[0].ToString());
+                    CHNumber.Text = aqiValues[0].ToString();
                     CHUpdateT.Text = DateTime.Now.ToString("yyyy-MM-dd HH:00");
 
-                    for (; nop3 < nop2 - 1; nop3++)
+                    for (; segment < aqiCount - 1; segment++)
                     {
-                        DrawLineDownCH30(14 * nop3 + 8, iop[nop3], 14 * (nop3 + 1) + 8, iop[nop3 + 1]);
+                        DrawLineDownCH30(14 * segment + 8, aqiValues[segment], 14 * (segment + 1) + 8, aqiValues[segment + 1]);
                     }
                     //读出横坐标时间数据
-                    nop = "\\d{4}\\-\\d{2}\\-\\d{2}\\s{2}";
-                    rop = new Regex(nop, RegexOptions.IgnoreCase);
-                    mop = rop.Match(datach2);
-                    int time2 = 0;
-                    int[] inttime = new int[30];
-                    int i2 = 0;
-                    for (; mop.Success && i2 < 30; mop = mop.NextMatch(), i2++)
+                    pattern = "\\d{4}\\-\\d{2}\\-\\d{2}\\s{2}";
+                    regex = new Regex(pattern, RegexOptions.IgnoreCase);
+                    match = regex.Match(datach2);
+                    int day = 0;
+                    int[] days = new int[30];
+                    int dayCount = 0;
+                    for (; match.Success && dayCount < 30; match = match.NextMatch(), dayCount++)
                     {
-                        time2 = Convert.ToInt16(mop.ToString().Substring(8, 2));
-                        inttime[i2] = time2;
+                        day = Convert.ToInt16(match.ToString().Substring(8, 2));
+                        days[dayCount] = day;
                     }
                     PROGRACH.Visibility = Visibility.Collapsed;
                     CHRECT.Visibility = Visibility.Collapsed;
@@ -1077,7 +1073,7 @@ namespace PM
                         CityPivot.SelectedIndex = 0;
                     }
                     ApplicationBar.IsVisible = true;
-                    chtime30.Text = inttime[28].ToString() + "         " + inttime[25].ToString() + "         " + inttime[20].ToString() + "         " + inttime[15].ToString() + "         " + inttime[10].ToString() + "         " + inttime[5].ToString() + "         " + inttime[0].ToString();
+                    chtime30.Text = days[28].ToString() + "         " + days[25].ToString() + "         " + days[20].ToString() + "         " + days[15].ToString() + "         " + days[10].ToString() + "         " + days[5].ToString() + "         " + days[0].ToString();
                 });
             }
             catch
@@ -1104,48 +1100,47 @@ namespace PM
                 //读取返回响应流，输出信息字符串。
                 string datach2 = sr.ReadToEnd();
                 sr.Close();
-                datach2 = datach2.Substring(0, datach2.Length);
                 Dispatcher.BeginInvoke(() =>
                 {
                     //读出AQI的值
-                    string nop = "\\s{2}\\d{1,3}";
-                    Regex rop = new Regex(nop, RegexOptions.IgnoreCase);
-                    Match mop = rop.Match(datach2);
+                    string pattern = "\\s{2}\\d{1,3}";
+                    Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
+                    Match match = regex.Match(datach2);
                     int AQI = 0;
-                    int[] iop = new int[29];
-                    int nop2 = 0;
-                    int nop3 = 0;
-                    for (; mop.Success && nop2 < 29; mop = mop.NextMatch(), nop2++)
+                    int[] aqiValues = new int[29];
+                    int aqiCount = 0;
+                    int segment = 0;
+                    for (; match.Success && aqiCount < 29; match = match.NextMatch(), aqiCount++)
                     {
-                        AQI = Convert.ToInt16(mop.ToString());
-                        iop[nop2] = AQI;
-                        DrawEllipseCH30(14 * nop2 + 5, AQI + 5);
+                        AQI = Convert.ToInt16(match.ToString());
+                        aqiValues[aqiCount] = AQI;
+                        DrawEllipseCH30(14 * aqiCount + 5, AQI + 5);
                     }
-                    flashThree_Loaded(iop[0].ToString());
-                    CHNumber.Text = iop[0].ToString();
+                    flashThree_Loaded(aqiValues[0].ToString());
+                    CHNumber.Text = aqiValues[0].ToString();
                     CHUpdateT.Text = DateTime.Now.ToString("yyyy-MM-dd HH:00");
 
-                    for (; nop3 < nop2 - 1; nop3++)
+                    for (; segment < aqiCount - 1; segment++)
                     {
-                        DrawLineDownCH30(14 * nop3 + 8, iop[nop3], 14 * (nop3 + 1) + 8, iop[nop3 + 1]);
+                        DrawLineDownCH30(14 * segment + 8, aqiValues[segment], 14 * (segment + 1) + 8, aqiValues[segment + 1]);
                     }
                     //读出横坐标时间数据
-                    nop = "\\d{4}\\-\\d{2}\\-\\d{2}\\s{2}";
-                    rop = new Regex(nop, RegexOptions.IgnoreCase);
-                    mop = rop.Match(datach2);
-                    int time2 = 0;
-                    int[] inttime = new int[30];
-                    int i2 = 0;
-                    for (; mop.Success && i2 < 30; mop = mop.NextMatch(), i2++)
+                    pattern = "\\d{4}\\-\\d{2}\\-\\d{2}\\s{2}";
+                    regex = new Regex(pattern, RegexOptions.IgnoreCase);
+                    match = regex.Match(datach2);
+                    int day = 0;
+                    int[] days = new int[30];
+                    int dayCount = 0;
+                    for (; match.Success && dayCount < 30; match = match.NextMatch(), dayCount++)
                     {
-                        time2 = Convert.ToInt16(mop.ToString().Substring(8, 2));
-                        inttime[i2] = time2;
+                        day = Convert.ToInt16(match.ToString().Substring(8, 2));
+                        days[dayCount] = day;
                     }
                     PROGRACH.Visibility = Visibility.Collapsed;
                     CHRECT.Visibility = Visibility.Collapsed;
                     USRECT.Visibility = Visibility.Collapsed;
                     ApplicationBar.IsVisible = true;
-                    chtime30.Text = inttime[28].ToString() + "         " + inttime[25].ToString() + "         " + inttime[20].ToString() + "         " + inttime[15].ToString() + "         " + inttime[10].ToString() + "         " + inttime[5].ToString() + "         " + inttime[0].ToString();
+                    chtime30.Text = days[28].ToString() + "         " + days[25].ToString() + "         " + days[20].ToString() + "         " + days[15].ToString() + "         " + days[10].ToString() + "         " + days[5].ToString() + "         " + days[0].ToString();
                 });
             }
             catch
