@@ -23,7 +23,7 @@ using Xunit;
 
 namespace Tests
 {
-    // The app's jobs through App and MainPage on the stand-in phone, driven as the phone runner drives them.
+    // The app's features through App and MainPage on the stand-in phone, driven as the phone runner drives them.
     public class AppTests : IDisposable
     {
         static readonly JsonNode Readings = JsonNode.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(server::StandInServer).Assembly.Location), "readings.json")),

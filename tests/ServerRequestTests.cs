@@ -21,8 +21,8 @@ using Xunit;
 
 namespace Tests
 {
-    // The library's server jobs through its public entry points, on the stand-in phone against the stand-in web.
-    public class ServerJobsTests : IDisposable
+    // The library's server requests through its public entry points, on the stand-in phone against the stand-in web.
+    public class ServerRequestTests : IDisposable
     {
         static readonly JsonNode Data = JsonNode.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(server::StandInServer).Assembly.Location), "data.json")),
             null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip });
@@ -36,9 +36,9 @@ namespace Tests
         readonly PhoneApplicationFrame frame;
         InnerBrowser page;
 
-        public ServerJobsTests()
+        public ServerRequestTests()
         {
-            File.WriteAllText(Path.Combine(dir, "WMAppManifest.xml"), "<Deployment><App ProductID=\"{jobs-test}\"/></Deployment>");
+            File.WriteAllText(Path.Combine(dir, "WMAppManifest.xml"), "<Deployment><App ProductID=\"{server-test}\"/></Deployment>");
             PhoneHost.PackageDirectory = dir;
             PhoneHost.Output += lines.Enqueue;
             frame = PhoneHost.Invoke(() => (PhoneApplicationFrame)new Application { RootVisual = new PhoneApplicationFrame() }.RootVisual);
