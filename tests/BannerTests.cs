@@ -130,6 +130,7 @@ namespace Tests
         public void BannerShowsAdsOfItsSizeInTurnWithCachedPictures()
         {
             const string img = "[image] http://img.adwall.example/images/";
+            MelnolioConfig.DevUserConfig = new DevUserConfig { LogWindow = 10 };   // the ads' show logs stay stored: no report outlives the test
             AdBanner square = Load(() => new AdBanner(SizeModel.Size_200_X_200));
             var ads = new[] { 1, 2, 3 }.Select(n => (Display_Image)Show(square, n)).ToList();
             Assert.Equal("b1 b2 b1", string.Join(" ", ads.Select(Id)));
@@ -149,7 +150,6 @@ namespace Tests
             Assert.Contains("[browser] http://www.adwall.example/web/a3.html", lines);
             Assert.Equal((1, 1, 4), (Count(img + "460x72.png?ad=a1"), Count(img + "48x48.png?ad=a2"), Count(img)));
             Assert.Contains("size=460x72 adcount=10 ids=a1,a2,a3,a4,a5,a6,a7,a8,a9", lines.Last(l => l.StartsWith("[getform]")));
-            StandIn.WaitFor(() => new ShowLogDAO().GetAllCount() == 0);   // no config: each log goes alone; let them finish
         }
 
         // A click takes two taps on the ad's mask: its full-size button shows GotoBtn, which follows the ad's click URL.
@@ -231,10 +231,12 @@ namespace Tests
         [Fact]
         public void BannerTurnsToTheNextAdAfterTheConfiguredInterval()
         {
-            MelnolioConfig.DevUserConfig = new DevUserConfig { AdkViewInterval = 1 };
+            MelnolioConfig.DevUserConfig = new DevUserConfig { AdkViewInterval = 3 };
             AdBanner banner = Load(() => new AdBanner(), stay: true);
-            StandIn.WaitFor(() => PhoneHost.Invoke(() => shown.Count) == 2, 4);
-            PhoneHost.Invoke(() => panel.Children.Remove(banner));
+            // The second ad takes the banner off the page, which stops its timer well before a third tick.
+            PhoneHost.Invoke(() => banner.SwitchAd += (s, e) => { if (shown.Count == 2) panel.Children.Remove(banner); });
+            StandIn.WaitFor(() => PhoneHost.Invoke(() => shown.Count) == 2, 8);
+            StandIn.WaitFor(() => new ShowLogDAO().GetAllCount() == 0);   // no LogWindow: the first ad's log goes alone; let it finish
         }
     }
 }
