@@ -129,7 +129,7 @@ namespace Melnolio.Credit.Common
                 String scheme = parts[0];
                 String downAppIdEncode = parts[1];
 
-                if (scheme.Equals(RedirectHandler.SCHEME_CPA))
+                if (scheme.Equals(Web.MelnolioProtocol.SCHEME_CPA))
                 {
 
                     ShowMcpaTask task = new ShowMcpaTask();
